@@ -1,0 +1,201 @@
+using UnityEngine;
+using System.Collections;
+
+public class MainMenu : MonoBehaviour {
+	public GUISkin skin;
+	public Texture2D mainMenuBackground;
+	private MenuState menuState = MenuState.Menu;
+	private float buttonWidth = .3f;
+	
+	enum MenuState{
+		Menu,
+		Ingame,
+		Campaign,
+		SingleMissions,
+		BattleGenerator,
+		Options,
+		Quit,
+	};
+	
+	private Encounter[] encounters = new Encounter[0];
+	
+	public GameObject[] enemyVehicles;
+	public GameObject playerTank;
+	
+	private void Start(){
+		float v = 0;
+		float necessaryHP = 3400;
+		
+		float ammoVelocity = 92.4f;
+		float ammoWeight = 10000;
+		
+		float range = 2;
+		
+		float mainGunX = 1555;
+		
+		v = ammoWeight / Mathf.Pow(range, 3) * Mathf.Pow(range/ammoVelocity, .3f) * (Mathf.Pow(mainGunX, 2) / Mathf.Pow(necessaryHP, 2));
+		
+		Debug.Log(v);
+	}
+	
+	private void OnGUI(){
+		GUI.skin = skin;
+		if(menuState == MenuState.Menu){
+			Rect backgroundRect = new Rect(0, 0, Screen.width, Screen.height);
+			GUI.DrawTexture(backgroundRect, mainMenuBackground);
+			Rect btnRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 30, Screen.width * buttonWidth, 20);
+			if(GUI.Button(btnRect, "" + MenuState.Campaign)){
+				menuState = MenuState.Campaign;
+			} else {
+				Rect btnRect1 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 50, Screen.width * buttonWidth, 20);
+				if(GUI.Button(btnRect1, "" + MenuState.SingleMissions)){
+					menuState = MenuState.SingleMissions;
+				} else {
+					Rect btnRect2 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 70, Screen.width * buttonWidth, 20);
+					if(GUI.Button(btnRect2, "" + MenuState.BattleGenerator)){
+						IncreaseEncounterCount();
+						menuState = MenuState.BattleGenerator;
+					} else {
+						Rect btnRect3 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 90, Screen.width * buttonWidth, 20);
+						if(GUI.Button(btnRect3, "" + MenuState.Options)){
+							menuState = MenuState.Options;
+						} else {
+							Rect btnRect4 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 110, Screen.width * buttonWidth, 20);
+							if(GUI.Button(btnRect4, "" + MenuState.Quit)){
+								menuState = MenuState.Quit;
+							}
+						}
+					}
+				}
+			}
+		} 
+		
+		if(menuState == MenuState.Campaign){
+			DoCampaign();
+		}
+		if(menuState == MenuState.SingleMissions){
+			DoSingleMissions();
+		}
+		if(menuState == MenuState.BattleGenerator){
+			DoBattleGenerator();
+		}
+		if(menuState == MenuState.Options){
+			DoOptions();
+		}
+		if(menuState == MenuState.Quit){
+			DoQuit();
+		}
+	}
+	
+	private void DoCampaign(){
+		Application.LoadLevel("Scene01 Graphics TK");
+	}
+	
+	private void DoSingleMissions(){
+		
+	}
+	
+	private void IncreaseEncounterCount(){
+		Encounter[] newEncounters = new Encounter[encounters.Length + 1];
+		for(int i = 0; i < encounters.Length; i++){
+			newEncounters[i] = encounters[i];
+		}
+		newEncounters[encounters.Length] = new Encounter();
+		encounters = newEncounters;
+	}
+	
+	private void DecreaseEncounterCount(){
+		if(encounters.Length == 0){
+			return;
+		}
+		
+		Encounter[] newEncounters = new Encounter[encounters.Length - 1];
+		for(int i = 0; i < newEncounters.Length; i++){
+			newEncounters[i] = encounters[i];
+		}
+		encounters = newEncounters;
+	}
+	
+	private void DoBattleGenerator(){
+		Rect addButtonRect = new Rect(20,20,20,20);
+		if(GUI.Button(addButtonRect, "+")){
+			IncreaseEncounterCount();
+		}
+		
+		Rect subButtonRect = new Rect(40,20,20,20);
+		if(GUI.Button(subButtonRect, "-")){
+			DecreaseEncounterCount();
+		}
+		
+		for(int i = 0; i < encounters.Length; i++){
+			DoEncounterLine(i);
+		}
+		
+		Rect startButtonRect = new Rect(20, 60 * (1 + encounters.Length), 200, 20);
+		if(GUI.Button(startButtonRect, "Start Battle")){
+			StartCoroutine(StartBattle());
+		}
+	}
+	
+	private IEnumerator StartBattle(){
+		GameObject playerVehicle = ((GameObject)GameObject.Instantiate(playerTank));
+		playerVehicle.transform.position = new Vector3(0,1000,0);
+		while(Physics.Raycast(playerVehicle.transform.position, Vector3.down, 1) == false){
+			playerVehicle.transform.position -= Vector3.up * 10;
+			yield return new WaitForFixedUpdate();
+		}
+		playerVehicle.transform.position += Vector3.up * 5;
+		
+		VehiclePhysics vp = playerVehicle.GetComponent<VehiclePhysics>();
+		
+		for(int i = 0; i < encounters.Length; i++){
+			for(int j = 0; j < encounters[i].count; j++){
+				GameObject enemyVehicle = ((GameObject)GameObject.Instantiate(enemyVehicles[encounters[i].type]));
+				enemyVehicle.transform.position = new Vector3(-994,1591,883);
+	
+				AIControllerBase enemyControllerBase = enemyVehicle.GetComponent<AIControllerBase>();
+				enemyControllerBase.lookTarget = vp;
+				yield break;
+			}
+		}
+	}
+	
+	private void DoEncounterLine(int i){
+		Rect countLabel = new Rect(20, 20 + i * 60, 200, 20);
+		GUI.Label(countLabel, "" + encounters[i].count);
+		Rect plusButton = new Rect(240, 20 + i * 60, 20, 20);
+		if(GUI.Button(plusButton, "+")){
+			encounters[i].count++;
+		}
+		Rect subButton = new Rect(260, 20 + i * 60, 20, 20);
+		if(GUI.Button(subButton, "-")){
+			encounters[i].count--;
+		}
+		
+		Rect typeLabel = new Rect(20, 40 + i * 60, 200, 20);
+		GUI.Label(typeLabel, "" + enemyVehicles[encounters[i].type].name);
+		Rect plusButton2 = new Rect(240, 40 + i * 60, 20, 20);
+		if(GUI.Button(plusButton2, "+")){
+			if(encounters[i].type < enemyVehicles.Length - 1)
+				encounters[i].type++;
+		}
+		Rect subButton2 = new Rect(260, 40 + i * 60, 20, 20);
+		if(GUI.Button(subButton2, "-")){
+			if(encounters[i].type > 0)
+				encounters[i].type--;
+		}
+	}
+	
+	private void DoOptions(){
+		
+	}
+	
+	private void DoQuit(){
+		
+	}
+	
+	private class Encounter{
+		public int type = 0;
+		public int count = 5;
+	}
+}

@@ -1,0 +1,15 @@
+/*
+ * Blits each camera frame through the base class material, so its shader recolors the whole image.
+ */
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Sepia Tone")]
+public class SepiaToneEffect : ImageEffectBase
+{
+	// Called by camera to apply image effect
+	void OnRenderImage (RenderTexture source, RenderTexture destination)
+	{
+		Graphics.Blit (source, destination, material);
+	}
+}

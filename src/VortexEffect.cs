@@ -1,0 +1,20 @@
+/*
+ * Warps each camera frame by handing the base class material and the angle, center and radius
+ * fields to ImageEffects.RenderDistortion, in edit mode as well as in play.
+ */
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Vortex")]
+public class VortexEffect : ImageEffectBase
+{
+	public Vector2 radius = new Vector2(0.3f, 0.3f);
+	public float angle = 50.0f;
+	public Vector2 center = new Vector2(0.5f, 0.5f);
+	
+	// Called by camera to apply image effect
+	void OnRenderImage (RenderTexture source, RenderTexture destination)
+	{
+		ImageEffects.RenderDistortion (material, source, destination, angle, center, radius);
+	}
+}
