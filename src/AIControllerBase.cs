@@ -199,8 +199,8 @@ public class AIControllerBase : MonoBehaviour
 					// Column slot: 15 units per position straight behind the lead, e.g. position 2
 					// is 30 units back.
 					currentWaypoint.position = lead.position - (lead.forward * 15 * formationPosition);
-				} else if (leadController.formationType == VehicleController.FormationType.Cross){
-					// Cross slot: 15 units per position to the lead's left, pushed ahead by 4
+				} else if (leadController.formationType == VehicleController.FormationType.Line){
+					// Line slot: 15 units per position to the lead's left, pushed ahead by 4
 					// seconds of the lead's travel; position 1 with the lead at 5 units/s is 15
 					// left and 20 ahead.
 					currentWaypoint.position = lead.position - (lead.right * 15 * formationPosition) + (lead.rigidbody.velocity * 4);

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class AIEagleTruckController : AIControllerBase
 {
-	public EagleControllerTOW ec;
+	public EagleControllerBase ec;
 	
 	/// <summary>
 	/// Offset of up to 20 units around the target, rolled again whenever no missile is in flight.

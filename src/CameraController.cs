@@ -293,4 +293,73 @@ public partial class CameraController : MonoBehaviour {
 			DrawCommanderGUI();
 		}
 	}
+	
+	/// <summary>
+	/// The gunner sight is a centred square the height of the screen with black bars beside it;
+	/// the binoculars are a centred 4:3 area with bars beside it.
+	/// </summary>
+	private void CalculateRects() {
+		float w = Screen.width, h = Screen.height;
+		float x = (w - h) * 0.5f, lh = h * 0.05f;
+		blackLeft = new Rect(0, 0, x, h);
+		blackRight = new Rect(x + h, 0, x, h);
+		borderRect = new Rect(x, 0, h, h);
+		// The arrows in DrawGunCameraGUI sit symmetric about the middle when the square is ten
+		// arrows (4% of the width each) wide.
+		crossRect = new Rect(w * 0.3f, h * 0.5f - w * 0.2f, w * 0.4f, w * 0.4f);
+		limitedRect = new Rect(x + h * 0.2f, h * 0.05f, h * 0.6f, lh);
+		ammoTypeRect = new Rect(x + h * 0.05f, h * 0.7f, h * 0.3f, lh);
+		ammoCountRect = new Rect(x + h * 0.05f, h * 0.75f, h * 0.3f, lh);
+		reloadRect = new Rect(x + h * 0.4f, h * 0.7f, h * 0.2f, lh);
+		rangeRect = new Rect(x + h * 0.7f, h * 0.7f, h * 0.25f, lh);
+		rangeActiveRect = new Rect(x + h * 0.7f, h * 0.75f, h * 0.25f, lh);
+		float bx = (w - h * 4 / 3) * 0.5f;
+		binocularBlackLeft = new Rect(0, 0, bx, h);
+		binocularBlackRight = new Rect(w - bx, 0, bx, h);
+		binocularCenter = new Rect(bx, 0, h * 4 / 3, h);
+		lastKnownResolution = new Vector2(w, h);
+	}
+	
+	/// <summary>
+	/// Called by TankController.LateUpdate every frame; idle while the component is disabled.
+	/// </summary>
+	public void LUpdate() {
+		if (!enabled) {
+			return;
+		}
+		motionBlur.blurAmount = Mathf.Lerp(motionBlur.blurAmount, 0, Time.deltaTime * 2);
+		if (ic.SwitchToGunCameraView) GunCameraSetup();
+		if (ic.SwitchToThirdPersonView) ThirdPersonSetup();
+		if (ic.SwitchToCommanderView) CommanderViewSetup();
+		if (ic.SwitchToCommanderFiftyCalView) CommanderFiftyCalSetup();
+		if (ic.SwitchToGunCameraView || ic.SwitchToThirdPersonView || ic.SwitchToCommanderView || ic.SwitchToCommanderFiftyCalView) {
+			sc.PositionChange();
+		}
+		if (insideBullet) {
+			// A destroyed projectile compares equal to null.
+			if (bullet) {
+				SetProjectileCamera(bullet);
+				return;
+			}
+			insideBullet = false;
+			ResetCameraMode();
+		}
+		if (tc.IsGunner()) {
+			currentGunCameraFOV = Mathf.Clamp(currentGunCameraFOV - ic.MouseWheel * 20, 5f, 25f);
+			camera.fieldOfView = currentGunCameraFOV;
+		} else if (tc.IsCommander()) {
+			currentCommanderCameraFOV = Mathf.Clamp(currentCommanderCameraFOV - ic.MouseWheel * 20, 5f, normalFOV);
+			camera.fieldOfView = currentCommanderCameraFOV;
+			myTransform.position = commanderViewHelper.position;
+			myTransform.Rotate(ic.MouseY * Time.deltaTime * 15, 0, 0);
+			myTransform.rotation = Quaternion.Euler(0, ic.MouseX * Time.deltaTime * 15, 0) * myTransform.rotation;
+		} else if (tc.IsThirdPerson()) {
+			// The helper keeps the heading and thirdpersonYawAngle is the pitch in its frame; the
+			// camera sits 15 units out from it and looks at the tank.
+			thirdPersonHelper.Rotate(0, ic.turnCameraThirdPerson * Time.deltaTime * 90, 0);
+			thirdpersonYawAngle = Mathf.Clamp(thirdpersonYawAngle + (ic.yawCameraThirdPerson + ic.MouseY) * Time.deltaTime * 50, -10f, 60f);
+			myTransform.localPosition = Quaternion.Euler(thirdpersonYawAngle, 0, 0) * Vector3.back * 15;
+			myTransform.LookAt(tc.myTransform);
+		}
+	}
 }

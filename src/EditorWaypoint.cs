@@ -12,6 +12,7 @@ public class EditorWaypoint : MonoBehaviour {
 	public enum WaypointType {
 		Move,
 		Guard,
+		Wait,
 		Size,
 	}
 

@@ -146,7 +146,7 @@ public class MainMenu : MonoBehaviour {
 		}
 		playerVehicle.transform.position += Vector3.up * 5;
 		
-		VehiclePhysics vp = playerVehicle.GetComponent<VehiclePhysics>();
+		VehicleController vp = playerVehicle.GetComponent<VehicleController>();
 		
 		for(int i = 0; i < encounters.Length; i++){
 			for(int j = 0; j < encounters[i].count; j++){
@@ -154,8 +154,7 @@ public class MainMenu : MonoBehaviour {
 				enemyVehicle.transform.position = new Vector3(-994,1591,883);
 	
 				AIControllerBase enemyControllerBase = enemyVehicle.GetComponent<AIControllerBase>();
-				enemyControllerBase.lookTarget = vp;
-				yield break;
+				enemyControllerBase.SetHit(vp);
 			}
 		}
 	}
@@ -191,7 +190,7 @@ public class MainMenu : MonoBehaviour {
 	}
 	
 	private void DoQuit(){
-		
+		Application.Quit();
 	}
 	
 	private class Encounter{

@@ -197,6 +197,15 @@ public partial class MeshCombineUtility {
 			dst[i + offset] = transform.MultiplyVector (src[i]).normalized;
 		offset += vertexcount;
 	}
+	static void CopyTangents (int vertexcount, Vector4[] src, Vector4[] dst, ref int offset, Matrix4x4 transform)
+	{
+		for (int i = 0;i < src.Length;i++) {
+			Vector4 t = src[i];
+			Vector3 v = transform.MultiplyVector (new Vector3 (t.x, t.y, t.z)).normalized;
+			dst[i + offset] = new Vector4 (v.x, v.y, v.z, t.w);
+		}
+		offset += vertexcount;
+	}
 	static void Copy (int vertexcount, Vector2[] src, Vector2[] dst, ref int offset)
 	{
 		for (int i = 0;i < src.Length;i++) {

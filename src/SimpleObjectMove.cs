@@ -11,7 +11,7 @@ public class SimpleObjectMove : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-    if (GameController.state >= GameController.GameState.InMenu)
+    if (GameController.state >= GameController.GameState.IngameIntro)
             transform.position=Vector3.Lerp(startPos,destPos,timer+=Time.deltaTime*.15f);
         if (!audio.isPlaying && GameController.state  == GameController.GameState.IngameIntro)
         {

@@ -229,7 +229,7 @@ public class SoundController : MonoBehaviour {
             StartCoroutine(PlayDestroyedSounds());
         }
         
-        if (tankController.tanktype == VehicleController.TankType.PLAYER1)
+        if (tankController.tanktype == VehicleController.TankType.Player)
             Destroy(CreateClipAtPoint("Mission Failed", failed, cameraMain, 1, 1).gameObject, failed.length);
     }
 

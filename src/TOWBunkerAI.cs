@@ -8,6 +8,7 @@ public class TOWBunkerAI : MonoBehaviour {
     public GameObject bullet;
     public float reloadDelay = 30;
 	void Start () {
+		StartCoroutine(CUpdate());
 	}
 
 	private Transform currentTarget;
