@@ -56,6 +56,7 @@ namespace UnityEngine {
 		public Component AddComponent(Type type) {
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
+			Host.InitSerialized(c);
 			c.OnAdded();
 			Host.ComponentAdded(c);
 			return c;

@@ -57,27 +57,27 @@ namespace UnityEngine {
 		// General inverse by Gauss-Jordan elimination; a singular matrix gives zero.
 		public Matrix4x4 inverse {
 			get {
-				double[,] a = new double[4, 8];
+				Span<double> a = stackalloc double[32];
 				for (int i = 0; i < 4; i++) {
-					for (int j = 0; j < 4; j++) a[i, j] = this[i, j];
-					a[i, 4 + i] = 1.0;
+					for (int j = 0; j < 4; j++) a[i * 8 + j] = this[i, j];
+					a[i * 8 + 4 + i] = 1.0;
 				}
 				for (int c = 0; c < 4; c++) {
 					int p = c;
-					for (int i = c + 1; i < 4; i++) if (Math.Abs(a[i, c]) > Math.Abs(a[p, c])) p = i;
-					if (Math.Abs(a[p, c]) < 1e-30) return zero;
-					if (p != c) for (int j = 0; j < 8; j++) (a[p, j], a[c, j]) = (a[c, j], a[p, j]);
-					double d = a[c, c];
-					for (int j = 0; j < 8; j++) a[c, j] /= d;
+					for (int i = c + 1; i < 4; i++) if (Math.Abs(a[i * 8 + c]) > Math.Abs(a[p * 8 + c])) p = i;
+					if (Math.Abs(a[p * 8 + c]) < 1e-30) return zero;
+					if (p != c) for (int j = 0; j < 8; j++) (a[p * 8 + j], a[c * 8 + j]) = (a[c * 8 + j], a[p * 8 + j]);
+					double d = a[c * 8 + c];
+					for (int j = 0; j < 8; j++) a[c * 8 + j] /= d;
 					for (int i = 0; i < 4; i++) {
-						if (i == c || a[i, c] == 0.0) continue;
-						double f = a[i, c];
-						for (int j = 0; j < 8; j++) a[i, j] -= f * a[c, j];
+						if (i == c || a[i * 8 + c] == 0.0) continue;
+						double f = a[i * 8 + c];
+						for (int j = 0; j < 8; j++) a[i * 8 + j] -= f * a[c * 8 + j];
 					}
 				}
 				Matrix4x4 r = new Matrix4x4();
 				for (int i = 0; i < 4; i++)
-					for (int j = 0; j < 4; j++) r[i, j] = (float)a[i, 4 + j];
+					for (int j = 0; j < 4; j++) r[i, j] = (float)a[i * 8 + 4 + j];
 				return r;
 			}
 		}

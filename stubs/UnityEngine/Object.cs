@@ -37,7 +37,8 @@ namespace UnityEngine {
 		public static void Destroy(Object obj, float t) { if (obj) Host.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (obj) Host.DestroyNow(obj); }
 		public static Object FindObjectOfType(Type type) { var all = FindObjectsOfType(type); return all.Length > 0 ? all[0] : null; }
-		public static Object[] FindObjectsOfType(Type type) {
+		public static Object[] FindObjectsOfType(Type type) { return Host.Found(type, () => Find(type)); }
+		internal static Object[] Find(Type type) {
 			var found = Host.SceneObjects().SelectMany(g => g.active ? g.components : Enumerable.Empty<Component>()).Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToList();
 			Array arr = Array.CreateInstance(type, found.Count);
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);

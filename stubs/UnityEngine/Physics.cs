@@ -63,14 +63,14 @@ namespace UnityEngine {
 		}
 		internal override float Distance(Vector3 p) {
 			Matrix4x4 m = transform.localToWorldMatrix;
-			Vector3 l = m.inverse.MultiplyPoint3x4(p) - center, e = size * 0.5f;
+			Vector3 l = transform.worldToLocalMatrix.MultiplyPoint3x4(p) - center, e = size * 0.5f;
 			Vector3 q = new Vector3(Mathf.Clamp(l.x, -e.x, e.x), Mathf.Clamp(l.y, -e.y, e.y), Mathf.Clamp(l.z, -e.z, e.z));
 			return Vector3.Distance(m.MultiplyPoint3x4(q + center), p);
 		}
 		// Slab test in the box's own space; a ray that starts inside does not hit it.
 		internal override bool Ray(Vector3 origin, Vector3 dir, out RaycastHit hit) {
 			hit = new RaycastHit();
-			Matrix4x4 m = transform.localToWorldMatrix, inv = m.inverse;
+			Matrix4x4 inv = transform.worldToLocalMatrix;
 			Vector3 o = inv.MultiplyPoint3x4(origin) - center, d = inv.MultiplyVector(dir), e = size * 0.5f;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 			int axis = 0;
@@ -166,9 +166,8 @@ namespace UnityEngine {
 		public void WakeUp() { sleeping = false; }
 		public void Sleep() { sleeping = true; m_Velocity = m_AngularVelocity = Vector3.zero; }
 
-		internal void Step(float dt) {
+		internal void Step(float dt, List<Collider> own) {
 			if (isKinematic || sleeping) { force = torque = Vector3.zero; return; }
-			Collider[] own = gameObject.GetComponentsInChildren(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && !c.isTrigger && c.attachedRigidbody == this).ToArray();
 			if (detectCollisions) foreach (Collider c in own) if (c is WheelCollider w) w.Simulate(this, dt);
 			m_Velocity += (force + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 			m_AngularVelocity += torque * dt;
@@ -178,12 +177,14 @@ namespace UnityEngine {
 			m_AngularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
 			transform.position += m_Velocity * dt;
 			if (m_AngularVelocity != Vector3.zero) transform.rotation = Quaternion.AngleAxis(m_AngularVelocity.magnitude * dt * Mathf.Rad2Deg, m_AngularVelocity) * transform.rotation;
-			if (!detectCollisions || own.Length == 0) return;
-			// Resting on the terrain: lifted out of it, its fall stopped, slowed by friction; asleep when still.
+			if (!detectCollisions || own.Count == 0) return;
+			// Resting on the terrain: lifted out of it, its fall stopped, slowed by friction unless it
+			// stands on wheels that roll; asleep when still.
 			float ground = Physics.GroundHeight(transform.position), bottom = own.Min(c => c.Bottom);
 			if (bottom > ground + 0.01f) return;
 			transform.position += Vector3.up * Mathf.Max(0, ground - bottom);
 			if (m_Velocity.y < 0) m_Velocity.y = 0;
+			if (own.All(c => c.Bottom > ground + 0.01f || c is WheelCollider w && w.brakeTorque == 0)) return;
 			m_Velocity = new Vector3(m_Velocity.x * 0.9f, m_Velocity.y, m_Velocity.z * 0.9f);
 			m_AngularVelocity *= 0.9f;
 			if (m_Velocity.sqrMagnitude < 0.0025f && m_AngularVelocity.sqrMagnitude < 0.0025f) Sleep();
@@ -203,7 +204,7 @@ namespace UnityEngine {
 		}
 
 		static IEnumerable<Collider> Colliders() {
-			return Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.enabled);
+			return ((Collider[])Host.FoundShared(typeof(Collider), () => Object.Find(typeof(Collider)))).Where(c => c.enabled);
 		}
 		internal static float GroundHeight(Vector3 p) {
 			float h = float.NegativeInfinity;
@@ -211,12 +212,14 @@ namespace UnityEngine {
 			return h;
 		}
 
+		// A wheel's ray (skip set) passes its own body and triggers.
 		static List<RaycastHit> Hits(Vector3 origin, Vector3 direction, float distance, int layerMask, Rigidbody skip = null) {
+			bool wheel = skip;
 			var hits = new List<RaycastHit>();
 			Vector3 dir = direction.normalized;
 			if (dir == Vector3.zero) return hits;
 			foreach (Collider c in Colliders()) {
-				if (((1 << c.gameObject.layer) & layerMask) == 0 || (skip && c.attachedRigidbody == skip)) continue;
+				if (((1 << c.gameObject.layer) & layerMask) == 0 || (wheel && (c.isTrigger || c.attachedRigidbody == skip))) continue;
 				if (c.Ray(origin, dir, out RaycastHit hit) && hit.distance <= distance) hits.Add(hit);
 			}
 			return hits;
@@ -242,15 +245,15 @@ namespace UnityEngine {
 
 		// The fixed step: bodies move, then trigger messages for pairs that start or stop overlapping.
 		internal static void Step(float dt) {
-			foreach (Rigidbody rb in Object.FindObjectsOfType(typeof(Rigidbody)).Cast<Rigidbody>().ToList()) if (rb) rb.Step(dt);
-			List<Collider> all = Colliders().Where(c => !(c is WheelCollider)).ToList();
+			var own = Colliders().Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody);
+			foreach (Rigidbody rb in Object.FindObjectsOfType(typeof(Rigidbody)).Cast<Rigidbody>().ToList()) if (rb) rb.Step(dt, own[rb].ToList());
+			var all = Colliders().Where(c => !(c is WheelCollider)).Select(c => (c, rb: c.attachedRigidbody, b: c.bounds)).ToList();
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
-					Collider a = all[i], b = all[j];
-					Rigidbody ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
-					if (!(a.isTrigger || b.isTrigger) || (!ra && !rbb) || ra == rbb || ignored.Contains((a, b))) continue;
-					if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
+					var a = all[i]; var b = all[j];
+					if (!(a.c.isTrigger || b.c.isTrigger) || (!a.rb && !b.rb) || a.rb == b.rb || ignored.Contains((a.c, b.c))) continue;
+					if (a.b.Intersects(b.b)) now.Add((a.c, b.c));
 				}
 			}
 			foreach (var p in now.Where(p => !touching.Contains(p)).ToList()) Trigger("OnTriggerEnter", p.Item1, p.Item2);

@@ -5,9 +5,20 @@ using System.Linq;
 
 namespace UnityEngine {
 	public class Transform : Component, IEnumerable {
-		internal Vector3 lp = Vector3.zero, ls = Vector3.one;
-		internal Quaternion lr = Quaternion.identity;
+		Vector3 m_lp = Vector3.zero, m_ls = Vector3.one;
+		Quaternion m_lr = Quaternion.identity;
 		Transform m_Parent;
+		// The world matrix and its inverse are kept until this transform or a parent changes.
+		Matrix4x4 l2w, w2l;
+		bool dirty = true, invDirty = true;
+		void Dirty() {
+			if (dirty) return;
+			dirty = invDirty = true;
+			foreach (Transform c in children) c.Dirty();
+		}
+		internal Vector3 lp { get { return m_lp; } set { m_lp = value; Dirty(); } }
+		internal Vector3 ls { get { return m_ls; } set { m_ls = value; Dirty(); } }
+		internal Quaternion lr { get { return m_lr; } set { m_lr = value; Dirty(); } }
 		internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
@@ -28,9 +39,21 @@ namespace UnityEngine {
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Matrix4x4 localToWorldMatrix {
-			get { Matrix4x4 m = Matrix4x4.TRS(lp, lr, ls); return m_Parent ? m_Parent.localToWorldMatrix * m : m; }
+			get {
+				if (dirty) {
+					Matrix4x4 m = Matrix4x4.TRS(m_lp, m_lr, m_ls);
+					l2w = m_Parent ? m_Parent.localToWorldMatrix * m : m;
+					dirty = false;
+				}
+				return l2w;
+			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+		public Matrix4x4 worldToLocalMatrix {
+			get {
+				if (invDirty || dirty) { w2l = localToWorldMatrix.inverse; invDirty = false; }
+				return w2l;
+			}
+		}
 
 		// Setting the parent keeps the world pose, as in Unity.
 		public Transform parent {
@@ -38,9 +61,11 @@ namespace UnityEngine {
 			set {
 				Vector3 p = position, s = lossyScale;
 				Quaternion r = rotation;
+				Host.Changed();
 				if (m_Parent) m_Parent.children.Remove(this);
 				m_Parent = value;
 				if (value) value.children.Add(this);
+				Dirty();
 				position = p;
 				rotation = r;
 				Vector3 ps = value ? value.lossyScale : Vector3.one;
