@@ -173,7 +173,8 @@ public class AIControllerBase : MonoBehaviour
 	}
 	
 	void HandleBehaviour (){
-		if (IsLead ()){
+		// A unit waiting (Idle) or guarding at its waypoint keeps counting down its seconds there.
+		if (IsLead () || currentMoveState == MoveState.Idle || currentMoveState == MoveState.Guard){
 			// Arrival means within 15 units; until then the state is left alone and movement keeps
 			// driving toward the waypoint.
 			if (Vector3.Distance (transform.position, currentWaypoint.position) < 15){
