@@ -304,6 +304,32 @@ public class AIAndWorldTests : GameTest {
 		Assert.True(Frag("21").rigidbody);
 	}
 
+	[Fact] public void WallController_VehicleDrivingInAndAllFragmentsDown() {
+		TankController tc = StartCampaign();
+		// A vehicle whose front reaches into the wall is lifted, and the fragments it touches come loose.
+		Put<Transform>("Player M1", 0, 1.5f, 57);
+		Frames(3);
+		Assert.True(tc.rigidbody.velocity.y > 0);
+		Assert.Contains(Obj("Building/Wall0").GetComponentsInChildren(typeof(WallFragmentController)), f => f.rigidbody);
+		// Once every fragment of a wall has fallen and settled, the wall goes.
+		GameObject wall = Obj("Building/Wall1");
+		foreach (WallFragmentController f in wall.GetComponentsInChildren(typeof(WallFragmentController))) f.Destroyed(f.transform, 0);
+		Assert.True(Wait(() => wall.transform.childCount == 0, 1000));
+		Assert.Null(wall.collider);
+	}
+
+	[Fact] public void EagleControllerBase_WheelHitsImmobiliseAtTheLimit() {
+		TankController tc = StartCampaign();
+		EagleControllerTOW e = Get<EagleControllerTOW>("Eagle TOW");
+		Projectile p = (Projectile)tc.MainGunRounds[0].projectilePrefab.GetComponent(typeof(Projectile));
+		for (int i = 0; i < 2; i++) {
+			Assert.False(e.cannotMove);
+			e.HitArmorDefeatingImpact(new RaycastHit { point = Obj("Eagle TOW/WheelCollider" + i + "/Wheel").transform.position }, Vector3.right, p);
+		}
+		Assert.True(e.cannotMove);
+		Assert.False(e.destroyed);
+	}
+
 	static Mesh Strip(int verts, params int[] strip) {
 		Mesh m = new Mesh { vertices = new Vector3[verts] };
 		m.SetTriangleStrip(strip, 0);
