@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class MotionBlur : ImageEffectBase {
 	public float blurAmount = 0.8f;
-	public bool extraBlur;
 
 	void OnRenderImage(RenderTexture source, RenderTexture destination) {
 		material.SetFloat("_AccumOrig", 1 - Mathf.Clamp(blurAmount, 0, 0.92f));
