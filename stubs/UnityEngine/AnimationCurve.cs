@@ -6,7 +6,6 @@ namespace UnityEngine {
 	[Serializable]
 	public struct Keyframe {
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -20,7 +19,6 @@ namespace UnityEngine {
 			get { return m_Keys.ToArray(); }
 			set { m_Keys.Clear(); if (value != null) foreach (Keyframe k in value) AddKey(k); }
 		}
-		public int length { get { return m_Keys.Count; } }
 
 		// Inserts the key in time order; returns its index, or -1 if a key already has that time.
 		public int AddKey(Keyframe key) {
@@ -30,7 +28,6 @@ namespace UnityEngine {
 			m_Keys.Insert(i, key);
 			return i;
 		}
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		public float Evaluate(float time) {
 			int n = m_Keys.Count;

@@ -22,7 +22,6 @@ namespace UnityEngine {
 	public static class Application {
 		public static int loadedLevel { get { return Host.loadedLevel; } }
 		public static string loadedLevelName { get { return Host.LoadedLevelName; } }
-		public static bool isPlaying { get { return true; } }
 		// The level loads at the end of the frame.
 		public static void LoadLevel(int index) { Host.pendingLevel = index; }
 		public static void LoadLevel(string name) { Host.pendingLevel = Host.Scenes.FindIndex(s => s.Key == name); }
@@ -35,7 +34,6 @@ namespace UnityEngine {
 		static Dictionary<string, string> Read() {
 			return File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split(new[] { '=' }, 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]) : new Dictionary<string, string>();
 		}
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
 		public static float GetFloat(string key, float defaultValue) {
 			return Read().TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
 		}
@@ -45,8 +43,6 @@ namespace UnityEngine {
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
 			File.WriteAllLines(path, d.Select(p => p.Key + "=" + p.Value));
 		}
-		public static bool HasKey(string key) { return Read().ContainsKey(key); }
-		public static void Save() { }
 	}
 
 	public static class Debug {

@@ -13,8 +13,8 @@ namespace UnityEngine {
 
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, rolloffFactor = 1, minDistance = 1, maxDistance = 500;
-		public bool loop, playOnAwake = true, mute;
+		public float volume = 1, pitch = 1, rolloffFactor = 1;
+		public bool loop, playOnAwake = true;
 		bool playing;
 		float startTime;
 		public bool isPlaying { get { return playing && clip && (loop || (Time.time - startTime) * Mathf.Abs(pitch) < clip.length); } }
@@ -25,6 +25,5 @@ namespace UnityEngine {
 
 	public class AudioListener : Behaviour {
 		public static bool pause;
-		public static float volume = 1;
 	}
 }

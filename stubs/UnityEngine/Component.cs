@@ -58,6 +58,5 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Host.Send(this, methodName)); }
 		public void StopAllCoroutines() { Host.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine {
 	public class GUIStyle {
 		public string name = "";
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { name = other.name; }
 		public static GUIStyle none { get { return new GUIStyle { name = "none" }; } }
 	}
 
@@ -46,7 +45,6 @@ namespace UnityEngine {
 
 		public static void Label(Rect position, string text) { Label(position, text, null); }
 		public static void Label(Rect position, string text, GUIStyle style) { Record("Label", position, text, style); }
-		public static void Label(Rect position, Texture image) { Label(position, image, null); }
 		public static void Label(Rect position, Texture image, GUIStyle style) { Record("Label", position, image ? image.name : "", style); }
 		public static void DrawTexture(Rect position, Texture image) { Record("DrawTexture", position, image ? image.name : "", null); }
 		public static string TextField(Rect position, string text, GUIStyle style) { Record("TextField", position, text, style); return text; }
@@ -75,6 +73,5 @@ namespace UnityEngine {
 		public static void Blit(Texture source, RenderTexture dest, Material mat) {
 			GUI.Record("Graphics.Blit", new Rect(0, 0, Screen.width, Screen.height), (source ? source.name : "") + " -> " + (dest ? dest.name : "screen") + (mat ? " " + mat.name : ""), null);
 		}
-		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null); }
 	}
 }

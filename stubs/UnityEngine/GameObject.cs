@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types) {
 			this.name = name;
 			m_Transform = new Transform();
@@ -25,7 +24,6 @@ namespace UnityEngine {
 		internal void Attach(Component c) { c.m_GameObject = this; components.Add(c); }
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 
 		// Unity 3: each object has its own flag; a parent's flag does not switch its children.
 		public bool active {
@@ -75,7 +73,6 @@ namespace UnityEngine {
 			return Host.SceneObjects().FirstOrDefault(g => g.active && g.name == name);
 		}
 		public static GameObject FindWithTag(string tag) { return Host.SceneObjects().FirstOrDefault(g => g.active && g.tag == tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
 		public static GameObject CreatePrimitive(PrimitiveType type) {
 			GameObject g = new GameObject("Cube");

@@ -5,19 +5,16 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, Impulse }
 
 	public struct LayerMask {
 		static List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", };
-		public int value;
-		public static implicit operator int(LayerMask m) { return m.value; }
 		// Any other name gets the next free layer the first time it is asked for.
 		public static int NameToLayer(string layerName) {
 			int i = names.IndexOf(layerName);
 			if (i < 0) { names.Add(layerName); i = names.Count - 1; }
 			return i;
 		}
-		public static string LayerToName(int layer) { return layer < names.Count ? names[layer] : ""; }
 	}
 
 	public struct RaycastHit {
@@ -30,7 +27,7 @@ namespace UnityEngine {
 	}
 
 	public struct JointSpring { public float spring, damper, targetPosition; }
-	public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
+	public struct WheelFrictionCurve { }
 	public struct WheelHit { public Vector3 point, normal; public float force; public Collider collider; }
 
 	public class Collider : Component {
@@ -114,7 +111,7 @@ namespace UnityEngine {
 
 	// A ground ray below the wheel: the spring holds its body up, the wheel's rim stops it sinking.
 	public class WheelCollider : Collider {
-		public float radius = 0.5f, suspensionDistance = 0.1f, brakeTorque, motorTorque;
+		public float radius = 0.5f, suspensionDistance = 0.1f, brakeTorque;
 		public JointSpring suspensionSpring = new JointSpring { spring = 1, damper = 0 };
 		public Vector3 center = Vector3.zero;
 		bool grounded;
@@ -163,7 +160,6 @@ namespace UnityEngine {
 		public void AddTorque(Vector3 t) { sleeping = false; torque += t / mass; }
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass); }
 		public bool IsSleeping() { return sleeping; }
-		public void WakeUp() { sleeping = false; }
 		public void Sleep() { sleeping = true; m_Velocity = m_AngularVelocity = Vector3.zero; }
 
 		internal void Step(float dt, List<Collider> own) {
@@ -229,15 +225,11 @@ namespace UnityEngine {
 			hit = hits.OrderBy(h => h.distance).FirstOrDefault();
 			return hits.Count > 0;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, float.PositiveInfinity); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Hits(origin, direction, distance, layerMask).Count > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, float.PositiveInfinity); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Cast(origin, direction, distance, layerMask, null, out hitInfo); }
 		// Unsorted, as in Unity.
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Hits(origin, direction, distance, layerMask).ToArray(); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, -1); }
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) {
 			return Colliders().Where(c => ((1 << c.gameObject.layer) & layerMask) != 0 && c.Distance(position) <= radius).ToArray();

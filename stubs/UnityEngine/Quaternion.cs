@@ -52,13 +52,6 @@ namespace UnityEngine {
 			float s = (float)Math.Sin(h);
 			return new Quaternion(a.x * s, a.y * s, a.z * s, (float)Math.Cos(h));
 		}
-		public void ToAngleAxis(out float angle, out Vector3 axis) {
-			Quaternion q = Norm(this);
-			double hw = Math.Clamp(q.w, -1.0, 1.0);
-			angle = (float)(2.0 * Math.Acos(hw) * 180.0 / Math.PI);
-			double s = Math.Sqrt(1.0 - hw * hw);
-			axis = s < 1e-6 ? Vector3.right : new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
-		}
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
@@ -87,7 +80,6 @@ namespace UnityEngine {
 			return Norm(q);
 		}
 		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection) {
 			Vector3 a = fromDirection.normalized, b = toDirection.normalized;
@@ -104,10 +96,6 @@ namespace UnityEngine {
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b) {
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)(Math.Acos(d) * 2.0 * 180.0 / Math.PI);
-		}
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
 			t = Mathf.Clamp01(t);
 			float sb = Dot(a, b) < 0f ? -t : t, sa = 1f - t;
@@ -123,10 +111,6 @@ namespace UnityEngine {
 				wa = Math.Sin((1 - t) * th) / s; wb = Math.Sin(t * th) / s;
 			}
 			return Norm(new Quaternion((float)(a.x * wa + b.x * wb), (float)(a.y * wa + b.y * wb), (float)(a.z * wa + b.z * wb), (float)(a.w * wa + b.w * wb)));
-		}
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta) {
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 		static Quaternion Norm(Quaternion q) {
 			float n = (float)Math.Sqrt(Dot(q, q));
@@ -148,8 +132,6 @@ namespace UnityEngine {
 				v.y + q.w * ty + q.z * tx - q.x * tz,
 				v.z + q.w * tz + q.x * ty - q.y * tx);
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 }

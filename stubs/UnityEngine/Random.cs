@@ -3,11 +3,9 @@ using System;
 
 namespace UnityEngine {
 	public static class Random {
-		static int s_Seed;
 		static System.Random s_Rng = new System.Random(0);
 
-		public static int seed { get { return s_Seed; } set { InitState(value); } }
-		public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
+		public static void InitState(int seed) { s_Rng = new System.Random(seed); }
 
 		// Next() is in [0, int.MaxValue - 1], so this spans [0, 1] inclusive.
 		public static float value { get { return (float)(s_Rng.Next() / (double)(int.MaxValue - 1)); } }
@@ -21,19 +19,5 @@ namespace UnityEngine {
 			}
 		}
 		public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Cbrt(value); } }
-		public static Vector2 insideUnitCircle {
-			get {
-				float phi = value * 2f * Mathf.PI, r = (float)Math.Sqrt(value);
-				return new Vector2(r * (float)Math.Cos(phi), r * (float)Math.Sin(phi));
-			}
-		}
-		// Uniform random rotation (Shoemake's method).
-		public static Quaternion rotation {
-			get {
-				double u1 = value, u2 = value * 2.0 * Math.PI, u3 = value * 2.0 * Math.PI;
-				double a = Math.Sqrt(1.0 - u1), b = Math.Sqrt(u1);
-				return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-			}
-		}
 	}
 }

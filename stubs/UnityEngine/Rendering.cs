@@ -30,11 +30,8 @@ namespace UnityEngine {
 		public void SetTextureOffset(string n, Vector2 v) { props[n + "_Offset"] = v; }
 		public Vector2 GetTextureScale(string n) { return Get(n + "_Scale", Vector2.one); }
 		public void SetTextureScale(string n, Vector2 v) { props[n + "_Scale"] = v; }
-		public float GetFloat(string n) { return Get(n, 0f); }
 		public void SetFloat(string n, float v) { props[n] = v; }
-		public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
 		public void SetVector(string n, Vector4 v) { props[n] = v; }
-		public Matrix4x4 GetMatrix(string n) { return Get(n, Matrix4x4.identity); }
 		public void SetMatrix(string n, Matrix4x4 v) { props[n] = v; }
 	}
 
@@ -52,7 +49,6 @@ namespace UnityEngine {
 		}
 		// Coordinates outside the texture repeat it, as the default wrap mode does.
 		public Color GetPixel(int x, int y) { return pixels[(((y % height) + height) % height) * width + ((x % width) + width) % width]; }
-		public void SetPixel(int x, int y, Color color) { pixels[(((y % height) + height) % height) * width + ((x % width) + width) % width] = color; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { SetPixels(colors, 0); }
 		public void SetPixels(Color[] colors, int miplevel) { pixels = (Color[])colors.Clone(); }
@@ -81,7 +77,6 @@ namespace UnityEngine {
 		public int subMeshCount { get { return subMeshes.Count; } set { while (subMeshes.Count < value) { subMeshes.Add(new int[0]); strips.Add(new int[0]); } } }
 		public int[] triangles { get { return subMeshes.SelectMany(s => s).ToArray(); } set { subMeshes = new List<int[]> { (int[])value.Clone() }; strips = new List<int[]> { new int[0] }; } }
 		public int[] GetTriangles(int submesh) { return (int[])subMeshes[submesh].Clone(); }
-		public void SetTriangles(int[] tris, int submesh) { subMeshCount = submesh + 1; subMeshes[submesh] = (int[])tris.Clone(); strips[submesh] = new int[0]; }
 		// A strip is kept as given and also read back as its triangles; a list has no strip.
 		public int[] GetTriangleStrip(int submesh) { return (int[])strips[submesh].Clone(); }
 		public void SetTriangleStrip(int[] strip, int submesh) {
@@ -100,7 +95,6 @@ namespace UnityEngine {
 			bounds = m_Vertices.Length == 0 ? new Bounds() : new Bounds(m_Vertices[0], Vector3.zero);
 			foreach (Vector3 v in m_Vertices) bounds.Encapsulate(v);
 		}
-		public void RecalculateNormals() { m_Normals = new Vector3[m_Vertices.Length]; }
 		internal override Object CloneAsset() {
 			Mesh m = (Mesh)base.CloneAsset();
 			m.subMeshes = subMeshes.ToList();
@@ -165,14 +159,13 @@ namespace UnityEngine {
 	public class MeshRenderer : Renderer { }
 
 	public class Camera : Behaviour {
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
+		public float fieldOfView = 60, nearClipPlane = 0.3f;
 		// The first enabled camera tagged MainCamera.
 		public static Camera main { get { return Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 	}
 
 	public class Light : Behaviour {
-		public float intensity = 1, range = 10;
-		public Color color = Color.white;
+		public float intensity = 1;
 	}
 
 	public class AnimationClip : Object {
@@ -189,7 +182,6 @@ namespace UnityEngine {
 	public class Animation : Behaviour, IEnumerable {
 		public AnimationClip clip;
 		List<AnimationState> states = new List<AnimationState>();
-		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public void AddClip(AnimationClip clip, string newName) { states.Add(new AnimationState { name = newName, clip = clip }); if (!this.clip) this.clip = clip; }
 		// Plays the default clip from its start.
 		public bool Play() {
@@ -204,18 +196,15 @@ namespace UnityEngine {
 
 	// Unity 3's legacy particles: the emitter's settings, and a count of the particles it was told to emit.
 	public class ParticleEmitter : Component {
-		public bool emit = true, enabled = true;
-		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3, maxEnergy = 3, minEmission = 50, maxEmission = 50;
-		public Vector3 worldVelocity, localVelocity, rndVelocity;
+		public bool emit = true;
+		public float minSize = 0.1f, maxSize = 0.1f, minEmission = 50, maxEmission = 50;
+		public Vector3 worldVelocity;
 		public int particleCount;
 		public void Emit() { particleCount += Mathf.RoundToInt(Random.Range(minEmission, maxEmission)); }
-		public void Emit(int count) { particleCount += count; }
-		public void ClearParticles() { particleCount = 0; }
 	}
 
 	public class Terrain : Behaviour {
 		public float treeBillboardDistance = 50;
 		public static Terrain activeTerrain { get { return (Terrain)Object.FindObjectOfType(typeof(Terrain)); } }
-		public float SampleHeight(Vector3 worldPosition) { return 0; }
 	}
 }

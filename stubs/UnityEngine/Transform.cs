@@ -74,9 +74,7 @@ namespace UnityEngine {
 		}
 		public Transform root { get { return m_Parent ? m_Parent.root : this; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }
-		public bool IsChildOf(Transform p) { return this == p || (m_Parent && m_Parent.IsChildOf(p)); }
 
 		public Transform Find(string name) {
 			Transform t = this;
