@@ -350,7 +350,6 @@ public partial class CameraController : MonoBehaviour {
 		} else if (tc.IsCommander()) {
 			currentCommanderCameraFOV = Mathf.Clamp(currentCommanderCameraFOV - ic.MouseWheel * 20, 5f, normalFOV);
 			camera.fieldOfView = currentCommanderCameraFOV;
-			myTransform.position = commanderViewHelper.position;
 			myTransform.Rotate(ic.MouseY * Time.deltaTime * 15, 0, 0);
 			myTransform.rotation = Quaternion.Euler(0, ic.MouseX * Time.deltaTime * 15, 0) * myTransform.rotation;
 		} else if (tc.IsThirdPerson()) {
