@@ -3,6 +3,7 @@
 // and prints what the game shows.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -50,15 +51,17 @@ public static class Program {
 		return string.Format(inv, "{0} {1:0.#} {2:0.#} {3:0.#} {4:0.#} \"{5}\"{6} {7:0.##}", d.kind, d.rect.x, d.rect.y, d.rect.width, d.rect.height, d.content, d.style != null ? " " + d.style : "", d.alpha);
 	}
 
-	// A name, or a path from a root object.
+	// A name (of an active or inactive object), or a path from a root object.
 	public static GameObject Find(string name) {
 		GameObject g = GameObject.Find(name);
-		if (g || !name.Contains("/")) return g ?? Host.RootObjects().SelectMany(r => r.GetComponentsInChildren(typeof(Transform)).Cast<Transform>()).Select(t => t.gameObject).FirstOrDefault(x => x.name == name);
+		if (g || !name.Contains("/")) return g ?? Host.RootObjects().SelectMany(Tree).FirstOrDefault(x => x.name == name);
 		string[] parts = name.Split(new[] { '/' }, 2);
 		GameObject root = Host.RootObjects().FirstOrDefault(r => r.name == parts[0]);
 		Transform t = root ? root.transform.Find(parts[1]) : null;
 		return t ? t.gameObject : null;
 	}
+
+	static IEnumerable<GameObject> Tree(GameObject g) { return new[] { g }.Concat(g.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject))); }
 
 	static void Show(string name) {
 		GameObject g = Find(name);
@@ -76,6 +79,10 @@ public static class Program {
 					if (pr.GetIndexParameters().Length == 0 && (pr.PropertyType.IsPrimitive || pr.PropertyType.IsEnum || pr.PropertyType == typeof(string) || pr.PropertyType.IsValueType && pr.PropertyType.Assembly == typeof(Component).Assembly && pr.PropertyType != typeof(Matrix4x4)) && pr.Name != "material")
 						Console.WriteLine("    " + pr.Name + " = " + Value(pr.GetValue(c), 0));
 			}
+			// Read through the shared members, so that showing copies nothing.
+			Material m = c is Renderer r ? r.sharedMaterial : null;
+			if (m) Console.WriteLine("    material = " + m.name + ", mainTexture = " + Value(m.mainTexture, 0) + ", color = " + m.color + ", mainTextureOffset = " + m.mainTextureOffset + ", mainTextureScale = " + m.mainTextureScale);
+			if (c is MeshFilter mf && mf.sharedMesh) Console.WriteLine("    vertexCount = " + mf.sharedMesh.vertexCount);
 		}
 	}
 

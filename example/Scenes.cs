@@ -66,7 +66,12 @@ public static class Scenes {
 		// The TOW bunker aims at the first vehicle of the scene, this SAM, out of its missile's reach.
 		Place(WorldBuilder.Eagle("SAM"), new Vector3(1700, 1, 0));
 		Place(WorldBuilder.Eagle("TOW"), new Vector3(-1700, 1, 0));
-		Place(WorldBuilder.Eagle("Truck"), new Vector3(0, 1, -1700));
+		// The truck drives a short route straight ahead (the stand-in turns no body by its wheels), then idles.
+		GameObject truck = Place(WorldBuilder.Eagle("Truck"), new Vector3(0, 1, -1700));
+		((AIControllerBase)truck.GetComponent(typeof(AIControllerBase))).waypointInformation = WorldBuilder.Route(
+			new[] { new Vector3(0, 0, -1660), new Vector3(0, 0, -1620) },
+			new[] { EditorWaypoint.WaypointType.Move, EditorWaypoint.WaypointType.Move },
+			new[] { 0f, 0f });
 
 		GameObject player = Place(TankBuilder.Build("Player M1", true), new Vector3(0, 1.5f, 0));
 		((InputController)player.GetComponent(typeof(InputController))).enabled = false;
@@ -77,7 +82,7 @@ public static class Scenes {
 		ai.waypointInformation = WorldBuilder.Route(
 			new[] { new Vector3(0, 0, 1650), new Vector3(-50, 0, 1600), new Vector3(-100, 0, 1650) },
 			new[] { EditorWaypoint.WaypointType.Move, EditorWaypoint.WaypointType.Wait, EditorWaypoint.WaypointType.Guard },
-			new[] { 0f, 4f, 0f });
+			new[] { 0f, 4f, 4f });
 		GameObject follower = Place(TankBuilder.Build("Enemy M1 Follower", false), new Vector3(0, 1.5f, 1715));
 		follower.transform.rotation = Quaternion.Euler(0, 180, 0);
 		AITankController f = (AITankController)follower.GetComponent(typeof(AITankController));
@@ -85,6 +90,9 @@ public static class Scenes {
 		f.formationPosition = 1;
 
 		WorldBuilder.Building(new Vector3(0, 0, 65));
+		// A pond's surface and a concrete block either side of the way to the building, in the gun's reach.
+		Art.Cube("Water", null, new Vector3(25, 0.05f, 25), new Vector3(16, 0.1f, 16), true).layer = LayerController.waterLayer;
+		Art.Cube("Concrete Block", null, new Vector3(-25, 1.5f, 25), new Vector3(3, 3, 3), true).layer = LayerController.structureLayer;
 		WorldBuilder.MGNest(new Vector3(-40, 1, 125));
 		WorldBuilder.TOWBunker(new Vector3(-800, 1, -200));
 		WorldBuilder.Artillery(new Vector3(-1000, 50, 1000), Place(new GameObject("Artillery Target"), new Vector3(-1000, 0, 1200)).transform);

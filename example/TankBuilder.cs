@@ -96,7 +96,13 @@ public static class TankBuilder {
 		Art.Add<RicochetAudioController>(hits[1]).clips = new[] { Art.Clip("Ricochet1", 0.5f), Art.Clip("Ricochet2", 0.7f) };
 		GeneralExplosion ge = Art.Add<GeneralExplosion>(hits[4]);
 		ge.explosion = Fx("TerrainExplosion", 2, true);
-		ge.afterEffects = ge.debris = ge.fragments = new GameObject[0];
+		ge.afterEffects = new[] { Fx("TerrainAfterEffect", 3, false) };
+		ge.debris = new[] { Fx("TerrainDebris", 3, false) };
+		// A fragment is a body that the explosion pushes away.
+		GameObject fragment = Art.Prefab(Art.Cube("TerrainFragment", null, Vector3.zero, V(0.3f, 0.3f, 0.3f), true));
+		Art.Add<Rigidbody>(fragment);
+		Art.Add<DestroyInSeconds>(fragment).lifeTime = 5;
+		ge.fragments = new[] { fragment };
 		Material crater = Art.Material("Crater", Art.Texture("Crater", Color.black));
 		ProjectileKinetic apfsds = Shell<ProjectileKinetic>("APFSDS", 10000, 1555, 2, crater, hits);
 		ProjectileExplosive heat = Shell<ProjectileExplosive>("HEAT", 10000, 1400, 4, crater, hits);

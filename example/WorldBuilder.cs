@@ -110,6 +110,7 @@ public static class WorldBuilder {
 		b.shadowWidth = b.shadowLength = 13;
 		b.toDestroy = Art.Cube("Antenna", g.transform, V(3, 7, 3), V(0.2f, 2, 0.2f), false);
 		GameObject debris = Art.EffectPrefab("DebrisParticle", 2);
+		Art.Add<ParticleSystemCounter>(debris); // counts the brick particles
 		for (int w = 0; w < 4; w++) {
 			Quaternion r = Quaternion.Euler(0, w * 90, 0);
 			GameObject wall = Art.Empty("Wall" + w, g.transform, r * V(0, 3, -4.75f));

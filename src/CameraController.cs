@@ -126,8 +126,8 @@ public partial class CameraController : MonoBehaviour {
 		camera.nearClipPlane = 0.1f;
 		tc.activePosition = TankController.ActivePosition.Commander;
 		camera.fieldOfView = normalFOV;
-		// Unparented, so the camera keeps the pose copied from commanderViewHelper and won't
-		// follow later movement of the tank.
+		// Unparented: it starts with commanderViewHelper's pose; LUpdate keeps it at the helper's
+		// position while the mouse turns it.
 		myTransform.parent = null;
 		myTransform.position = commanderViewHelper.position;
 		myTransform.rotation = commanderViewHelper.rotation;
@@ -350,6 +350,7 @@ public partial class CameraController : MonoBehaviour {
 		} else if (tc.IsCommander()) {
 			currentCommanderCameraFOV = Mathf.Clamp(currentCommanderCameraFOV - ic.MouseWheel * 20, 5f, normalFOV);
 			camera.fieldOfView = currentCommanderCameraFOV;
+			myTransform.position = commanderViewHelper.position;
 			myTransform.Rotate(ic.MouseY * Time.deltaTime * 15, 0, 0);
 			myTransform.rotation = Quaternion.Euler(0, ic.MouseX * Time.deltaTime * 15, 0) * myTransform.rotation;
 		} else if (tc.IsThirdPerson()) {

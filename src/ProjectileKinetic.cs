@@ -95,6 +95,7 @@ public class ProjectileKinetic : Projectile
             if (!conditionCtrl.HitKinetic(hit.point,myTransform, this))
             {
                 projectileState = ProjectileState.Stopped;
+                HandleHitTerminate();
             }        
         }
     }

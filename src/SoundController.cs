@@ -264,6 +264,7 @@ public class SoundController : MonoBehaviour {
         var.clip = c;
         var.volume = vol;
         var.rolloffFactor = rolloff;
+        var.Play();
         return var;
     }
 }

@@ -53,7 +53,7 @@ public class WallController : MonoBehaviour
 	private void DisableALL() {
 		foreach(Transform t in transform)
 		{
-			if(t.collider)
+			if(t.collider && t.collider.isTrigger)
 			{
 				Destroy(t.collider);
 			}

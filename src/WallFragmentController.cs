@@ -68,9 +68,11 @@ public class WallFragmentController : MonoBehaviour
 		Instantiate(wc.DebrisParticle, transform.position, Quaternion.identity);
 		if(!rigidbody)
 		gameObject.AddComponent(typeof(Rigidbody));
-		if(!collider)
+		if(!collider || collider.isTrigger)
 		{
+			if(!collider)
 			gameObject.AddComponent(typeof(BoxCollider));
+			collider.isTrigger = false;
 			(collider as BoxCollider).size *= 0.5f;
 		}
 		rigidbody.mass = 0.001f;

@@ -37,6 +37,11 @@ public class AIAndWorldTests : GameTest {
 		Assert.Equal(MS.Patrol, lead.currentMoveState);
 		Put<Transform>("Enemy M1", -50, 1.5f, 1610);
 		Assert.True(Wait(() => lead.currentMoveState == MS.Idle, 150));
+		// Guard: held for its seconds, then Idle at the route's end.
+		Assert.True(Wait(() => lead.currentWaypoint.name == "Waypoint 2", 300));
+		Put<Transform>("Enemy M1", -100, 1.5f, 1640);
+		Assert.True(Wait(() => lead.currentMoveState == MS.Guard, 150));
+		Assert.True(Wait(() => lead.currentMoveState == MS.Idle, 400));
 		NoErrors();
 	}
 
@@ -72,8 +77,13 @@ public class AIAndWorldTests : GameTest {
 		// Let go once past the target (or gone in a hit): falls, and the launcher is free.
 		Assert.True(Wait(() => !e.currentMissile, 200));
 		Assert.True(m.rigidbody.useGravity && m.position.z > 0);
-		// A HEAT shell into the truck's rear: destroyed, boxes fall, wheels blown off.
+		// The truck drives its route straight ahead on its wheels, and stops at its end.
 		EagleControllerTruck t = Get<EagleControllerTruck>("Eagle Truck");
+		Assert.True(Wait(() => t.GetComponent<AIControllerBase>().currentMoveState == MS.Idle, 600));
+		Assert.True(Wait(() => t.rigidbody.velocity == Vector3.zero, 50));
+		Assert.True(t.transform.position.z > -1640);
+		Assert.All(t.GetComponentsInChildren(typeof(WheelCollider)), w => Assert.True(((WheelCollider)w).isGrounded));
+		// A HEAT shell into the truck's rear: destroyed, boxes fall, wheels blown off.
 		UnityEngine.Object.Instantiate(tc.MainGunRounds[1].projectilePrefab, t.transform.position - Vector3.forward * 20, Quaternion.identity);
 		Frames(5);
 		Assert.True(t.destroyed);
@@ -194,6 +204,12 @@ public class AIAndWorldTests : GameTest {
 		wheel.transform.position = new Vector3(20, 0, 0);
 		Frames(1);
 		Assert.NotNull(hit.transform.Find("TerrainExplosion(Clone)"));
+		Assert.Equal(1, Count("TerrainAfterEffect(Clone)"));
+		Assert.Equal(1, Count("TerrainDebris(Clone)"));
+		Rigidbody fragment = null;
+		Assert.True(Wait(() => fragment = All<Rigidbody>().FirstOrDefault(r => r.name == "TerrainFragment(Clone)"), 5));
+		Frames(1);
+		Assert.True(fragment.velocity.magnitude > 1);
 		Vector2 o = fire.renderer.material.GetTextureOffset("_MainTex");
 		Frames(10);
 		Assert.NotEqual(o, fire.renderer.material.GetTextureOffset("_MainTex"));
@@ -201,11 +217,12 @@ public class AIAndWorldTests : GameTest {
 		Assert.True(Wait(() => !hit, 150)); // DestroyInSeconds: 3 s
 		Assert.Null(wheel.GetComponent(typeof(WheelBlowoffController)));
 		Assert.Null(wheel.rigidbody);
+		// The walls' brick particles are counted while they last.
 		FieldInfo count = typeof(ParticleSystemCounter).GetField("brickParticleCount", BindingFlags.NonPublic | BindingFlags.Static);
 		int n = (int)count.GetValue(null);
-		ParticleSystemCounter c = (ParticleSystemCounter)new GameObject("Bricks").AddComponent(typeof(ParticleSystemCounter));
+		GameObject bricks = Spawn(Get<WallController>("Building/Wall0").DebrisParticle);
 		Assert.Equal(n + 1, (int)count.GetValue(null));
-		c.enabled = false;
+		Assert.True(Wait(() => !bricks, 150));
 		Assert.Equal(n, (int)count.GetValue(null));
 		NoErrors();
 	}
@@ -294,10 +311,11 @@ public class AIAndWorldTests : GameTest {
 		WallController wc = Get<WallController>("Building/Wall0");
 		Assert.True(wc.WallBlockingAtPoint(Frag("21").position + new Vector3(0.9f, 0.9f, -0.2f)));
 		Assert.False(wc.WallBlockingAtPoint(Frag("21").position + new Vector3(0, 0, -0.5f)));
-		// The coaxial 7.62 (impactForce 3612) is stopped by the resisting front wall.
+		// The coaxial 7.62 (impactForce 3612) is stopped by the resisting front wall, and ends there.
 		Input.HoldButton("mg", true);
 		Frames(30);
-		Assert.Contains(All<Projectile>(), b => b.projectileState == Projectile.ProjectileState.Stopped);
+		Assert.True(Count("DebrisParticle(Clone)") > 0);
+		Assert.DoesNotContain(All<Projectile>(), b => b.name == "Coaxial 7.62(Clone)" && b.transform.position.z > 60);
 		Assert.False(Frag("21").rigidbody);
 		wc.resists762 = false;
 		Frames(10);
@@ -310,9 +328,14 @@ public class AIAndWorldTests : GameTest {
 		Put<Transform>("Player M1", 0, 1.5f, 57);
 		Frames(3);
 		Assert.True(tc.rigidbody.velocity.y > 0);
-		Assert.Contains(Obj("Building/Wall0").GetComponentsInChildren(typeof(WallFragmentController)), f => f.rigidbody);
-		// Once every fragment of a wall has fallen and settled, the wall goes.
-		GameObject wall = Obj("Building/Wall1");
+		GameObject wall = Obj("Building/Wall0");
+		Component[] loose = wall.GetComponentsInChildren(typeof(WallFragmentController)).Where(f => f.rigidbody).ToArray();
+		Assert.NotEmpty(loose);
+		// It backs out: the falling fragments keep their solid colliders and come to rest on the ground.
+		Put<Transform>("Player M1", 0, 1.5f, 40);
+		Frames(60);
+		Assert.All(loose, f => Assert.True(f.collider && !f.collider.isTrigger && f.transform.position.y > 0));
+		// Once every fragment of the wall has fallen and settled, the wall goes.
 		foreach (WallFragmentController f in wall.GetComponentsInChildren(typeof(WallFragmentController))) f.Destroyed(f.transform, 0);
 		Assert.True(Wait(() => wall.transform.childCount == 0, 1000));
 		Assert.Null(wall.collider);

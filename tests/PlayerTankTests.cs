@@ -79,7 +79,11 @@ public class PlayerTankTests : GameTest {
 		Assert.Equal(0.1f, Cam.nearClipPlane);
 		Assert.False(belt.enabled);
 		Assert.Equal("engineLoopSound", engine.clip.name);
-		Assert.True(Vector3.Distance(Obj("Player M1/CannonHouse/Commander helper").transform.position, cam.position) < 0.01f);
+		// It rides the helper while the tank drives.
+		Transform helper = Obj("Player M1/CannonHouse/Commander helper").transform;
+		Assert.True(Vector3.Distance(helper.position, cam.position) < 0.01f);
+		Axis("Vertical", 1, 30);
+		Assert.True(helper.position.z > 0.5f && Vector3.Distance(helper.position, cam.position) < 0.01f);
 		Axis("GunCamZoom", 0.5f, 1);
 		Assert.Equal(15, Cam.fieldOfView, 3);
 		Press("commanderFiftyCal");
@@ -158,7 +162,7 @@ public class PlayerTankTests : GameTest {
 		GameObject[] shells = Roots("APFSDS");
 		Assert.Single(shells);
 		Assert.Same(tc, ((Projectile)shells[0].GetComponent(typeof(Projectile))).firedBy);
-		Assert.NotNull(tc.mainGunBarrelTip.Find("MainGunShot"));
+		Assert.True(tc.mainGunBarrelTip.Find("MainGunShot").audio.isPlaying);
 		Transform tip = tc.mainGunBarrelTip;
 		Assert.True(tip.Find("MainGunFireFlash(Clone)").light.enabled);
 		Assert.True(tip.Find("MainGunFireInitialSmoke(Clone)").particleEmitter.particleCount > 0);

@@ -34,7 +34,9 @@ public class ProjectileTests : GameTest {
 	}
 
 	// The player's shot: muzzle velocity along the barrel, gravity each step; it lands far beyond the
-	// building and leaves a crater that fades after 5 s and is gone by 10 s.
+	// building and leaves a crater. The next, 8 s later, leaves its own crater, which fades after 5 s
+	// and is gone by 10 s while the first fades on its own. The scene's pond and concrete block, in
+	// the gun's reach, stop a shell.
 	[Fact] public void J15_ShellFlight_GravityAndCraterThatFades() {
 		TankController tc = StartCampaign();
 		Press("Shoot");
@@ -49,13 +51,23 @@ public class ProjectileTests : GameTest {
 		for (int i = 0; i < 300 && p; i++) { last = p.transform.position; Frames(1); }
 		Assert.False(p);
 		Assert.True(last.z > 1000);
-		ScorchMarkFader crater = All<ScorchMarkFader>().Single(m => Vector3.Distance(m.transform.position, last) < 40);
-		Assert.Equal(0.05f, crater.transform.position.y, 3);
+		ScorchMarkFader first = All<ScorchMarkFader>().Single(m => Vector3.Distance(m.transform.position, last) < 40);
+		Assert.Equal(0.05f, first.transform.position.y, 3);
+		for (int i = 0; i < 450 && !p; i++) { Press("Shoot"); p = All<ProjectileKinetic>().SingleOrDefault(s => s.firedBy == tc); }
+		for (int i = 0; i < 300 && p; i++) Frames(1);
+		ScorchMarkFader crater = All<ScorchMarkFader>().Single(m => m != first && Vector3.Distance(m.transform.position, last) < 40);
+		Assert.Equal(1, crater.renderer.material.color.a);
 		Frames(375);
-		float a = crater.renderer.material.color.a;
-		Assert.InRange(a, 0.3f, 0.7f);
+		Assert.False(first);
+		Assert.InRange(crater.renderer.material.color.a, 0.3f, 0.7f);
 		Frames(130);
 		Assert.False(crater);
+		Transform tip = tc.mainGunBarrelTip, water = Obj("Water").transform, block = Obj("Concrete Block").transform;
+		foreach (Transform t in new[] { water, block }) p = Fire(Round(tc, 0), tc, t.position, t.position - tip.position, Vector3.Distance(t.position, tip.position));
+		Frames(2);
+		Assert.Empty(All<ProjectileKinetic>());
+		Assert.NotNull(water.Find("WaterStoppedHit(Clone)"));
+		Assert.NotNull(block.Find("MetalStoppedHit(Clone)"));
 		NoErrors();
 	}
 
@@ -232,7 +244,7 @@ public class ProjectileTests : GameTest {
 		Frames(1);
 		Assert.True(tc.destroyed);
 		Assert.True(Has(tc, "DestroyedSmokeEffect(Clone)"));
-		Assert.True(Obj("Mission Failed").GetComponent<AudioSource>());
+		Assert.True(Obj("Mission Failed").audio.isPlaying);
 		Assert.Equal(tc.mainGunBarrelTip, Camera.main.transform.parent);
 		Assert.True(turret.parent == null && turret.rigidbody
 			|| (turret.localEulerAngles.x != 0 || turret.localEulerAngles.z != 0) && !barrel.GetComponent<MeshFilter>().mesh.vertices.SequenceEqual(tube));

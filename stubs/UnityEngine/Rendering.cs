@@ -135,15 +135,15 @@ namespace UnityEngine {
 		bool instanced;
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; instanced = false; } }
 		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); instanced = false; } }
-		// The first access gives the renderer copies of its shared materials, as in Unity.
+		// The first access after an assignment gives the renderer copies of its materials, as in Unity.
 		public Material[] materials {
 			get {
 				if (!instanced) { m_Materials = m_Materials.Select(m => m ? new Material(m) { name = m.name + " (Instance)" } : m).ToArray(); instanced = true; }
 				return (Material[])m_Materials.Clone();
 			}
-			set { m_Materials = (Material[])value.Clone(); instanced = true; }
+			set { m_Materials = (Material[])value.Clone(); instanced = false; }
 		}
-		public Material material { get { Material[] m = materials; return m.Length > 0 ? m[0] : null; } set { m_Materials = new[] { value }; instanced = true; } }
+		public Material material { get { Material[] m = materials; return m.Length > 0 ? m[0] : null; } set { m_Materials = new[] { value }; instanced = false; } }
 		public Bounds bounds {
 			get {
 				MeshFilter mf = GetComponent<MeshFilter>();
