@@ -141,9 +141,9 @@ namespace UnityEngine {
 				if (!instanced) { m_Materials = m_Materials.Select(m => m ? new Material(m) { name = m.name + " (Instance)" } : m).ToArray(); instanced = true; }
 				return (Material[])m_Materials.Clone();
 			}
-			set { m_Materials = (Material[])value.Clone(); instanced = false; }
+			set { sharedMaterials = value; }
 		}
-		public Material material { get { Material[] m = materials; return m.Length > 0 ? m[0] : null; } set { m_Materials = new[] { value }; instanced = false; } }
+		public Material material { get { Material[] m = materials; return m.Length > 0 ? m[0] : null; } set { sharedMaterial = value; } }
 		public Bounds bounds {
 			get {
 				MeshFilter mf = GetComponent<MeshFilter>();
