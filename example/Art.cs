@@ -30,6 +30,7 @@ public static class Art {
 		g.name = name;
 		g.transform.parent = parent;
 		g.transform.localPosition = localPosition;
+		g.transform.localRotation = Quaternion.identity; // turned with its parent, as in a prefab
 		g.transform.localScale = scale;
 		g.renderer.sharedMaterial = Material(name);
 		if (!collider) Object.DestroyImmediate(g.collider);

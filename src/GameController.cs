@@ -39,7 +39,7 @@ public class GameController : MonoBehaviour {
 	// Info Screen
 	private float xPos;
 	private float yPos;
-	private float splashWaitTimer;
+	private float splashWaitTimer = 3;
 	
 	// Ingame Intro
 	private bool introRunning = false;

@@ -140,11 +140,13 @@ public class MainMenu : MonoBehaviour {
 	private IEnumerator StartBattle(){
 		GameObject playerVehicle = ((GameObject)GameObject.Instantiate(playerTank));
 		playerVehicle.transform.position = new Vector3(0,1000,0);
-		while(Physics.Raycast(playerVehicle.transform.position, Vector3.down, 1) == false){
+		RaycastHit ground;
+		while(Physics.Raycast(playerVehicle.transform.position, Vector3.down, out ground, 10) == false){
 			playerVehicle.transform.position -= Vector3.up * 10;
 			yield return new WaitForFixedUpdate();
 		}
-		playerVehicle.transform.position += Vector3.up * 5;
+		playerVehicle.transform.position = ground.point + Vector3.up * 5;
+		playerVehicle.rigidbody.velocity = Vector3.zero;
 		
 		VehicleController vp = playerVehicle.GetComponent<VehicleController>();
 		

@@ -259,18 +259,15 @@ public abstract class Projectile : MonoBehaviour {
 	
 	protected Color GetColorFromRaycastHit(RaycastHit hit) {
 		
-		// The texture and pixel are found on the first call only; later calls reuse them, even for
-		// a different hit.
-		if (!tex) {
-			tex = hit.collider.renderer.material.mainTexture as Texture2D;
+		// The texture and pixel of this hit are kept for ApplyDamageToTexture.
+		tex = hit.collider.renderer.material.mainTexture as Texture2D;
+	
+		Vector2 pixelUV = hit.textureCoord;
+		pixelUV.x *= tex.width;
+		pixelUV.y *= tex.height;
 		
-			Vector2 pixelUV = hit.textureCoord;
-			pixelUV.x *= tex.width;
-			pixelUV.y *= tex.height;
-			
-			x = Mathf.RoundToInt(pixelUV.x);
-			y = Mathf.RoundToInt(pixelUV.y);
-		}
+		x = Mathf.RoundToInt(pixelUV.x);
+		y = Mathf.RoundToInt(pixelUV.y);
 		
 		return tex.GetPixel(x,y);
 	}

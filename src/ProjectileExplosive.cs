@@ -4,6 +4,7 @@
  * a ray from the impact reaches, and passes it directly to nearby destructible buildings. Direct
  * vehicle hits compare the armour texture's red value with the shell's penetration.
  */
+using System.Collections;
 using UnityEngine;
 
 public class ProjectileExplosive : Projectile {
@@ -14,14 +15,22 @@ public class ProjectileExplosive : Projectile {
 	protected override void HandleHit (RaycastHit hit)
 	{
 		base.HandleHit (hit);
+		// A shell that flies on has not exploded.
+		if (projectileState == ProjectileState.Live) {
+			return;
+		}
 		
 		Collider[] targets  = Physics.OverlapSphere(hit.point, explosiveRadius);
+		// Each root is pushed once and each vehicle takes the explosion once, however many colliders
+		// it has; the vehicle hit directly has taken it already.
+		ArrayList pushed = new ArrayList();
+		ArrayList exploded = new ArrayList();
+		exploded.Add(hit.transform);
 		
 		foreach (Collider target in targets) {
 			
-			// The push is applied once per collider found, so a root with several colliders is
-			// pushed several times.
-			if (target.transform.root.rigidbody) {
+			if (target.transform.root.rigidbody && !pushed.Contains(target.transform.root)) {
+				pushed.Add(target.transform.root);
 				AddExplosionForceToTarget(target.transform.root.rigidbody,hit.point);
 			}
 			
@@ -31,7 +40,9 @@ public class ProjectileExplosive : Projectile {
 					// The ray checks only the vehicle layer, so the explosion goes to the nearest
 					// vehicle collider on the line toward the target's origin.
 					if (Physics.Raycast(hit.point,target.transform.position-hit.point,out targetHit,
-						Vector3.Distance(target.transform.position,hit.point),1 << LayerController.vehicleRaycastLayer)) {
+						Vector3.Distance(target.transform.position,hit.point),1 << LayerController.vehicleRaycastLayer)
+						&& !exploded.Contains(targetHit.transform)) {
+						exploded.Add(targetHit.transform);
 						ExplosionHitVehicle(targetHit,hit);
 					}
 				} else if (target.gameObject.layer == LayerController.destructableBuildingLayer) {
@@ -101,7 +112,7 @@ public class ProjectileExplosive : Projectile {
 			Collider[] itensToHit = Physics.OverlapSphere(hit.point,explosiveRadius, 1 << LayerController.destructableBuildingLayer);
 			foreach (Collider collider in itensToHit) {
 				wallController = collider.transform.GetComponent(typeof(WallController)) as WallController;
-				if (wallController && wallController.WallBlockingAtPoint(hit.point)) {
+				if (collider == hit.collider) {
 					wallController.HitExplosion(hit.point,transform, this);
 					projectileState = ProjectileState.Stopped;
 					HandleHitEffectAndTerminate(hit.point,TerrainStoppedHit,hit.transform.root);

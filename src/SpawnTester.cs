@@ -14,16 +14,19 @@ public class SpawnTester : MonoBehaviour{
 	}
 	
 	// Update is called once per frame
-	void FixedUpdate () {
+	void Update () {
         if (Input.GetButtonDown("ToggleArtillery"))
             holdFire = !holdFire;
+	}
+
+	void FixedUpdate () {
         if (holdFire || reloadtimer<1)
         {
             reloadtimer += Time.deltaTime * shotsprsecond;
             return;
         }
         reloadtimer = 0;
-        Instantiate(grenadePrefab, transform.position, Quaternion.FromToRotation(Vector3.forward, target.position+Vector3.up*10+Vector3.up*1000*Random.value+Random.Range(-1,1)*Vector3.forward*9000 - transform.position));
+        Instantiate(grenadePrefab, transform.position, Quaternion.FromToRotation(Vector3.forward, target.position+Vector3.up*10+Vector3.up*1000*Random.value+Random.Range(-1f,1f)*Vector3.forward*9000 - transform.position));
 	
 	}
 

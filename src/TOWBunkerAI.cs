@@ -20,7 +20,8 @@ public class TOWBunkerAI : MonoBehaviour {
     {
         while (true)
         {
-            currentTarget = ((VehicleController)FindObjectOfType(typeof(VehicleController))).transform;
+            VehicleController vehicle = (VehicleController)FindObjectOfType(typeof(VehicleController));
+            currentTarget = vehicle ? vehicle.transform : null;
             if (currentTarget)
             {
                 FireTOW();

@@ -250,8 +250,8 @@ public class TankController : VehicleController
 		rightTrack = myTransform.Find("Track_Right/Bones/Belt").renderer.material;
 		leftTrack = myTransform.Find("Track_Left/Bones/Belt").renderer.material;
 
-		leftDriveWheel = myTransform.Find("Track_Right/Drive Wheel");
-		rightDriveWheel = myTransform.Find("Track_Left/Drive Wheel");
+		leftDriveWheel = myTransform.Find("Track_Left/Drive Wheel");
+		rightDriveWheel = myTransform.Find("Track_Right/Drive Wheel");
 
 		leftLastPos=leftDriveWheel.position;
 		rightLastPos=rightDriveWheel.position;
@@ -444,7 +444,7 @@ public class TankController : VehicleController
 
     void LateUpdate(){
 
-		if (Mathf.Abs (inputController.steerInput) > 0.02f) {
+		if (!cannotMove && Mathf.Abs (inputController.steerInput) > 0.02f) {
 
 			myTransform.Rotate (new Vector3 (0, inputController.steerInput * Time.deltaTime * 40, 0));
 
@@ -460,7 +460,7 @@ public class TankController : VehicleController
 				}
 
 				if(IsGunner()){
-					if(targetAssistEnabled && (inputController.MouseX+inputController.MouseY)!=0){
+					if(targetAssistEnabled && (inputController.MouseX!=0 || inputController.MouseY!=0)){
 					
 						gunSightX+=Mathf.Clamp(inputController.MouseX*(myCamera.camera.fieldOfView/80),-3f,3f)*Time.deltaTime*10;
 						gunSightY+=Mathf.Clamp(inputController.MouseY*(myCamera.camera.fieldOfView/80),-3f,3f)*Time.deltaTime*10;
@@ -468,7 +468,7 @@ public class TankController : VehicleController
 						gunSightX=Mathf.Clamp(gunSightX,-maxSightAnglePrSecond,maxSightAnglePrSecond);
 						gunSightY=Mathf.Clamp(gunSightY,-maxSightAnglePrSecond,maxSightAnglePrSecond);
 
-					}else if((inputController.MouseX+inputController.MouseY)!=0){//Free flying gunsight
+					}else if((inputController.MouseX!=0 || inputController.MouseY!=0)){//Free flying gunsight
 
 						gunSightY=0;
 						gunSightX=0;

@@ -316,7 +316,7 @@ public class EagleControllerTOW : EagleControllerBase {
 			Quaternion myRotation = Quaternion.identity;
 			myRotation.SetLookRotation(aimDirection);
 			
-			currentMissile = (Instantiate(MainGunRounds[0].projectilePrefab, weapon.position, myRotation) as GameObject).transform;
+			currentMissile = (Instantiate(MainGunRounds[0].projectilePrefab, WeaponLaunchPosition.position, myRotation) as GameObject).transform;
 			
 		}
 	}

@@ -120,15 +120,17 @@ public class AIAndWorldTests : GameTest {
 		Assert.False(tow);
 		Assert.True(Wait(() => b.currentTOW != tow, 400));
 		Assert.True(Time.time > 10);
+		// With no vehicle left in the scene it keeps looking, without an error.
+		foreach (VehicleController v in All<VehicleController>()) UnityEngine.Object.Destroy(v.gameObject);
+		Frames(260);
 		NoErrors();
 	}
 
 	[Fact] public void J25_Artillery_RoundsAroundTargetAndBarrageToggle() {
 		StartCampaign();
 		Transform a = Obj("Artillery").transform, target = Obj("Artillery Target").transform;
-		int n = Count("ArtilleryRound(Clone)");
 		Frames(1);
-		Assert.Equal(n + 1, Count("ArtilleryRound(Clone)"));
+		Assert.Single(All<Transform>(), t => t.name == "ArtilleryRound(Clone)" && t.position == a.position);
 		Vector3 ground = a.position + a.forward * (a.position.y / -a.forward.y) - target.position;
 		Assert.True(Mathf.Abs(ground.x) <= 50 && Mathf.Abs(ground.z) <= 50);
 		Frames(5);
@@ -312,14 +314,14 @@ public class AIAndWorldTests : GameTest {
 		Assert.True(wc.WallBlockingAtPoint(Frag("21").position + new Vector3(0.9f, 0.9f, -0.2f)));
 		Assert.False(wc.WallBlockingAtPoint(Frag("21").position + new Vector3(0, 0, -0.5f)));
 		// The coaxial 7.62 (impactForce 3612) is stopped by the resisting front wall, and ends there.
+		Func<bool> loose = () => wc.GetComponentsInChildren(typeof(WallFragmentController)).Any(f => f.rigidbody);
 		Input.HoldButton("mg", true);
 		Frames(30);
 		Assert.True(Count("DebrisParticle(Clone)") > 0);
 		Assert.DoesNotContain(All<Projectile>(), b => b.name == "Coaxial 7.62(Clone)" && b.transform.position.z > 60);
-		Assert.False(Frag("21").rigidbody);
+		Assert.False(loose());
 		wc.resists762 = false;
-		Frames(10);
-		Assert.True(Frag("21").rigidbody);
+		Assert.True(Wait(loose, 10));
 	}
 
 	[Fact] public void WallController_VehicleDrivingInAndAllFragmentsDown() {

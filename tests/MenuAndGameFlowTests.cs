@@ -59,11 +59,15 @@ public class MenuAndGameFlowTests : GameTest {
 		Assert.Equal("M1 AI", Label(40));
 		Assert.Equal("2", Label(80));
 		Assert.Equal("Eagle SAM", Label(100));
+		GameObject plateau = GameObject.CreatePrimitive(PrimitiveType.Cube);   // its top between two 10 m descent steps
+		plateau.layer = LayerController.structureLayer;
+		plateau.transform.position = new Vector3(0, 11.5f, 0);
+		plateau.transform.localScale = new Vector3(20, 1, 20);
 		At(21, 181);                      // Start Battle at y 60 * 3
 		GameObject player = Obj("Player M1(Clone)");
 		Assert.True(player.transform.position.y > 900);
 		Frames(180);
-		Assert.InRange(player.transform.position.y, 1, 2);   // resting on its tracks
+		Assert.InRange(player.transform.position.y, 13, 14);   // resting on its tracks, on the plateau
 		AIControllerBase[] ai = All<AIControllerBase>();
 		Assert.Single(ai, a => a is AITankController);
 		Assert.Equal(2, ai.Count(a => a is AIEagleSAMController));
@@ -74,9 +78,9 @@ public class MenuAndGameFlowTests : GameTest {
 
 	[Fact] public void J3_StartFlow_SplashInfoScreenAnyKeyFadesIntoIntro() {
 		Load(Scenes.Campaign);
-		bool splash = false;
-		for (int i = 0; i < 10 && GameController.state != GS.InfoScreen; i++) { Frames(1); splash |= Drawn("splashScreen") != null; }
-		Assert.True(splash);
+		int splash = 0;   // frames that show it: 3 s
+		for (int i = 0; i < 200 && GameController.state != GS.InfoScreen; i++) { Frames(1); if (Drawn("splashScreen") != null) splash++; }
+		Assert.InRange(splash, 145, 155);
 		Assert.Equal(GS.InfoScreen, GameController.state);
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(AudioListener.pause);

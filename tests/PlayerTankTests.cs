@@ -52,6 +52,11 @@ public class PlayerTankTests : GameTest {
 		Assert.InRange(Yaw(t), 19, 21);
 		Assert.InRange(t.InverseTransformDirection(rb.velocity).x, -0.05f, 0.05f);
 		Assert.True(t.position.z < 6.6f);
+		// With its tracks hit it no longer turns.
+		tc.TracksHit();
+		Input.SetAxis("Horizontal", 1);
+		Frames(25);
+		Assert.InRange(Yaw(t), 19, 21);
 		NoErrors();
 	}
 

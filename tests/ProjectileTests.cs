@@ -109,7 +109,8 @@ public class ProjectileTests : GameTest {
 	}
 
 	// Red 1 at 0° is too hard (stops, dents, pushes); at 70° it ricochets; blue (skirts) stops a big
-	// round and immobilises, a small one glances off; red 0.05 is slim (passes on, slowed, destroys).
+	// round and immobilises, a small one glances off; red 0.05 is slim (passes on, destroys), and the
+	// front plate, read afresh, stops it from inside.
 	[Fact] public void ProjectileKinetic_Bands_And_TrackHits() {
 		TankController tc = StartCampaign();
 		TankController e = Place("Enemy M1", new Vector3(40, 1.5f, 0), 0);
@@ -141,16 +142,19 @@ public class ProjectileTests : GameTest {
 		Assert.True(e.cannotMove);
 		Assert.False(e.destroyed);
 
+		int stops = front.Cast<Transform>().Count(t => t.name == "DecalStopped(Clone)");
 		p = Fire(Round(tc, 0), tc, Plate("Enemy M1", "RearPlate").position, fwd);
 		Frames(1);
 		Assert.True(e.destroyed);
-		Assert.True(p);
-		Assert.True(p.rigidbody.velocity.magnitude < 0.76f * 1555);
+		Assert.False(p);
+		Assert.Equal(stops + 1, front.Cast<Transform>().Count(t => t.name == "DecalStopped(Clone)"));
 		NoErrors();
 	}
 
 	// The enemy's HEAT stops on the player's front: dent, push; the follower and the wall within its
-	// radius get the explosion (the AI's taking-fire voice, fragments knocked out).
+	// radius get the explosion (the AI's taking-fire voice, fragments knocked out). Each body is
+	// pushed and each vehicle blasted once, whatever its colliders; a shell on the building's corner,
+	// where two walls block, ends in one blast.
 	[Fact] public void J17_ExplosiveHit_DentsPushesAndSplashes() {
 		TankController tc = StartCampaign();
 		TankController e = Get<TankController>("Enemy M1");
@@ -164,21 +168,26 @@ public class ProjectileTests : GameTest {
 		Assert.False(p);
 		Assert.False(tc.destroyed);
 		Assert.True(MinRed(front) < 1);
-		Assert.True(tc.rigidbody.velocity.x < -0.1f);
-		Assert.True(Has(f.mainGunBarrelTip, "Target Hit"));
+		Assert.InRange(tc.rigidbody.velocity.x, -0.05f, -0.01f);
+		Assert.Single(f.mainGunBarrelTip.Cast<Transform>(), t => t.name == "Target Hit");
 		Assert.True(Obj("Building/Wall0/Fragment00").rigidbody);
+		Fire(Round(e, 1), e, new Vector3(4.75f, 1, 60), Vector3.forward);
+		Frames(1);
+		Assert.Single(Obj("Building").transform.Cast<Transform>(), t => t.name == "TerrainStoppedHit(Clone)");
 		NoErrors();
 	}
 
-	// HEAT passes through skirts (blue); each stop on the front wears its red by the penetration
-	// (about 0.26) where it hit, until a round at the same spot gets through.
+	// HEAT passes through skirts (blue) without exploding; each stop on the front wears its red by the
+	// penetration (about 0.26) where it hit, until a round at the same spot gets through.
 	[Fact] public void ProjectileExplosive_SkirtPassed_DentsWearUntilPenetration() {
 		TankController tc = StartCampaign();
 		TankController e = Place("Enemy M1", new Vector3(40, 1.5f, 0), 0);
+		TankController f = Place("Enemy M1 Follower", new Vector3(36, 1.5f, -8), 0);
 		Frames(2);
 		Projectile p = Fire(Round(tc, 1), tc, Plate("Enemy M1", "LeftSkirt").position, e.transform.right);
 		Frames(1);
 		Assert.True(p);
+		Assert.False(Has(e.mainGunBarrelTip, "Target Hit") || Has(f.mainGunBarrelTip, "Target Hit"));
 		Transform front = Plate("Enemy M1", "FrontPlate");
 		for (int i = 0; i < 3; i++) {
 			p = Fire(Round(tc, 1), tc, front.position, -e.transform.forward);
