@@ -97,39 +97,36 @@ public class ZWheel : MonoBehaviour
 			Vector3 damping = transform.TransformDirection(localVelocity) * -suspensionDamp;
 			Vector3 velocity = transform.InverseTransformDirection(tangentialVelocity);
 			
-			float num;
-			float num1;
+			float slip = velocity.z - speed;
 			
-			num = velocity.z - speed;
-			
-			num1 = Mathf.Lerp(forwardFriction, forwardSlipFriction, forwardSlip * forwardSlip);
-			num1 = Mathf.Lerp(num1, num1 * v * 1f, compressionFrictionFactor);
+			float friction = Mathf.Lerp(forwardFriction, forwardSlipFriction, forwardSlip * forwardSlip);
+			friction = Mathf.Lerp(friction, friction * v * 1f, compressionFrictionFactor);
 		    if (frictionSmoothing <= 0f)
 		    {
-		        usedForwardFriction = num1;
+		        usedForwardFriction = friction;
 		    }
 		    else
 		    {
-		        usedForwardFriction = Mathf.Lerp(usedForwardFriction, num1, Time.fixedDeltaTime / frictionSmoothing);
+		        usedForwardFriction = Mathf.Lerp(usedForwardFriction, friction, Time.fixedDeltaTime / frictionSmoothing);
 		    }
 		    
-			Vector3 vector = transform.TransformDirection(new Vector3(0f, 0f, -num)) * usedForwardFriction;
+			Vector3 frictionForce = transform.TransformDirection(new Vector3(0f, 0f, -slip)) * usedForwardFriction;
 			forwardSlip = Mathf.Lerp(
-		    	vector.magnitude / forwardSlipForce, 
-		    	num / forwardSlipVelocity, 
+		    	frictionForce.magnitude / forwardSlipForce, 
+		    	slip / forwardSlipVelocity, 
 		    	forwardStiffnessFactor);
 			
-			Vector3 vector1 = suspension + damping + vector;
+			Vector3 force = suspension + damping + frictionForce;
 			
-			if (vector1 != Vector3.zero)
+			if (force != Vector3.zero)
 	        {
-				transform.root.rigidbody.AddForceAtPosition(vector1, hit.point);
+				transform.root.rigidbody.AddForceAtPosition(force, hit.point);
 	        }
 	        
 	        if(spraying && hit.collider.tag == "Earth") {
 	        	if(tc.dirtSpray) {
-		        	float f1 = vector1.sqrMagnitude * 0.0001f;
-		        	float dVel = f1 * parent.velocity.magnitude;
+		        	float forceFactor = force.sqrMagnitude * 0.0001f;
+		        	float dVel = forceFactor * parent.velocity.magnitude;
 		        	tc.dirtSpray.particleEmitter.worldVelocity = Vector3.up * Mathf.Clamp((dVel * dVel) * 0.001f, 0.1f, 4f);
 		        	float maxEmis = Mathf.Clamp(dVel * 5f, 0f, 5f);
 		        	tc.dirtSpray.particleEmitter.maxEmission = maxEmis;
@@ -146,7 +143,7 @@ public class ZWheel : MonoBehaviour
 	        
 	        if(tracking && hit.collider.tag == "Earth" && Vector3.Distance(hit.point, lastSkidPoint) > 0.75f) {
 			 	lastSkidPoint = hit.point;
-			 	lastSkidmark = skidMesh.AddSkidMark(hit.point, hit.normal, vector1.sqrMagnitude * 0.00005f, lastSkidmark, Mathf.Abs(Mathf.Clamp(vector1.sqrMagnitude * 0.0002f, 0f, 0.7f) + Mathf.Abs(ic.steerInput) * 0.25f));
+			 	lastSkidmark = skidMesh.AddSkidMark(hit.point, hit.normal, force.sqrMagnitude * 0.00005f, lastSkidmark, Mathf.Abs(Mathf.Clamp(force.sqrMagnitude * 0.0002f, 0f, 0.7f) + Mathf.Abs(ic.steerInput) * 0.25f));
 			}
 	        
 	        graphic.position = transform.position + (down * ((hit.distance) - wheelRadius)) - transform.up * 0.25f - transform.forward * zOffSet;
