@@ -20,7 +20,7 @@ public class Exhaust : MonoBehaviour {
 			return;
 		}
 		Vector3 velo = ic.rigidbody.velocity;
-		particleEmitter.worldVelocity = (Vector3) (velo * 0.75f);
+		particleEmitter.worldVelocity = velo * 0.75f;
 		// At a pitch of 1, emission is fixed at 75 particles per second and the maximum size at
 		// 1.9.
 		float estimateEmission = 55f + (engine.pitch * 20f);

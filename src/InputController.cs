@@ -31,8 +31,8 @@ public class InputController : MonoBehaviour {
 	private AnimationCurve accelerationInputCurve = new AnimationCurve(new Keyframe[]{
 		new Keyframe(-1, -1, 0, 0),
 		new Keyframe(0, 0, 0, 0),
-		new Keyframe((float).1, (float).2, 0, 0),
-		new Keyframe((float).3, (float).7, 0, 0),
+		new Keyframe(0.1f, 0.2f, 0, 0),
+		new Keyframe(0.3f, 0.7f, 0, 0),
 		new Keyframe(1, 1, 0, 0)});
 	
 	public float GetDeltaAcceleration(){
@@ -42,7 +42,7 @@ public class InputController : MonoBehaviour {
     public float AccelerationInput{
         get{
             return accelerationInputCurve.Evaluate(accelerationInput) +
-                (float).01;
+                0.01f;
         }
     }
 

@@ -9,7 +9,7 @@ public class ProjectileKinetic : Projectile
             Instantiate(MetalDebrisEffect, hit.point,Quaternion.identity);
     }
         if (hit.transform.rigidbody)
-            hit.transform.rigidbody.AddForceAtPosition(myTransform.forward * impactForce * 3E-4F, hit.point);
+            hit.transform.rigidbody.AddForceAtPosition(myTransform.forward * impactForce * 0.0003f, hit.point);
         var vehicleCtrl = hit.transform.GetComponent(typeof(VehicleController)) as VehicleController;
         if (vehicleCtrl)
         {
@@ -18,7 +18,7 @@ public class ProjectileKinetic : Projectile
             if (col.b > 0.1f)
             {
 
-                if (this.penetrationDepth > 20)
+                if (penetrationDepth > 20)
                 {
                     projectileState = ProjectileState.Stopped;
                     HandleHitEffectAndTerminate(hit.point, MetalStoppedHit, hit.transform);

@@ -300,15 +300,15 @@ public class TankController : VehicleController
 
 		mainGunFireFlashEffect =((GameObject)Instantiate(mainGunFireFlash,mainGunBarrelTip.position,mainGunBarrelTip.rotation)).transform.particleEmitter;
 		mainGunFireFlashEffect.emit=false;
-		((Component)mainGunFireFlashEffect).transform.parent= mainGunBarrelTip;
+		mainGunFireFlashEffect.transform.parent= mainGunBarrelTip;
 
 		mainGunFireBlowbackSmokeEffect =((GameObject)Instantiate(mainGunFireBlowbackSmoke,mainGunBarrelTip.position,mainGunBarrelTip.rotation)).transform.particleEmitter;
 		mainGunFireBlowbackSmokeEffect.emit=false;
-		((Component)mainGunFireBlowbackSmokeEffect).transform.parent= mainGunBarrelTip;
+		mainGunFireBlowbackSmokeEffect.transform.parent= mainGunBarrelTip;
 
 		mainGunFireInitialSmokeEffect =((GameObject)Instantiate(mainGunFireInitialSmoke,mainGunBarrelTip.position,mainGunBarrelTip.rotation)).transform.particleEmitter;
 		mainGunFireInitialSmokeEffect.emit=false;
-		((Component)mainGunFireInitialSmokeEffect).transform.parent= mainGunBarrelTip;
+		mainGunFireInitialSmokeEffect.transform.parent= mainGunBarrelTip;
 
 		//select projectile 
 		selectedProjectile = MainGunRounds [selectedProjectileIndex].projectilePrefab.GetComponent(typeof(Projectile)) as Projectile;
@@ -518,7 +518,7 @@ public class TankController : VehicleController
 			float projectileTOI = currentTargetRange/currentMuzzleVelocity;
 			float targetMovementPerSec = currentTargetRange*Mathf.Tan(gunSightX*Mathf.Deg2Rad) ;
 			float tankMovementInterferenceAmountHorizontal=Vector3.Project(myRigidbody.velocity, Vector3.Cross(mainGunSightHelper.forward, Vector3.up)).magnitude*projectileTOI;
-			tankMovementInterferenceAmountHorizontal = tankMovementInterferenceAmountHorizontal*-Mathf.Sign(Vector3.Dot(base.transform.right, mainGunSightHelper.forward));
+			tankMovementInterferenceAmountHorizontal = tankMovementInterferenceAmountHorizontal*-Mathf.Sign(Vector3.Dot(transform.right, mainGunSightHelper.forward));
 			float horizontalMovementComp = targetMovementPerSec*projectileTOI;
 			horizontalMovementComp += tankMovementInterferenceAmountHorizontal;
 
@@ -759,20 +759,20 @@ public class TankController : VehicleController
 		
 		mainGunFireFlashEffect.Emit();
 		
-		((Component)mainGunFireFlashEffect).light.enabled = true;
-		((Component)mainGunFireFlashEffect).light.intensity = 5;
-		while (((Component)mainGunFireFlashEffect).light.intensity > 0) {
-			((Component)mainGunFireFlashEffect).light.intensity -= 0.2f; 
+		mainGunFireFlashEffect.light.enabled = true;
+		mainGunFireFlashEffect.light.intensity = 5;
+		while (mainGunFireFlashEffect.light.intensity > 0) {
+			mainGunFireFlashEffect.light.intensity -= 0.2f; 
 			yield return new WaitForFixedUpdate();
 		}
-		((Component)mainGunFireFlashEffect).light.enabled = false;
+		mainGunFireFlashEffect.light.enabled = false;
 	}
 
 
 	IEnumerator HandleCoaxialLight(){
-		((Component)coaxialFx).light.enabled = true;
+		coaxialFx.light.enabled = true;
 		yield return 0;
-		((Component)coaxialFx).light.enabled = false;	
+		coaxialFx.light.enabled = false;	
 	}
 
 
@@ -855,9 +855,9 @@ public class TankController : VehicleController
 			if(UnityEngine.Random.value>0.5f){
 				Transform terminus1 = Instantiate(BlowoutHatchEffect,blowoutHatch1.position,turret.rotation) as Transform; 
 				terminus1.parent = turret;
-				Rigidbody TurretBodyRBody = ((Component)blowoutHatch1).gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
-				((Component)blowoutHatch1).gameObject.AddComponent(typeof(BoxCollider)) ;
-				((Component)blowoutHatch1).renderer.enabled = true;
+				Rigidbody TurretBodyRBody = blowoutHatch1.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
+				blowoutHatch1.gameObject.AddComponent(typeof(BoxCollider)) ;
+				blowoutHatch1.renderer.enabled = true;
 				blowoutHatch1.parent=null;
 				blowoutHatch1.position += myTransform.up*0.5f;
 				TurretBodyRBody.mass = 0.1f ;
@@ -868,9 +868,9 @@ public class TankController : VehicleController
 			if(UnityEngine.Random.value>0.5f){
 				Transform terminus1 = Instantiate(BlowoutHatchEffect,blowoutHatch2.position,turret.rotation) as Transform; 
 				terminus1.parent = turret;
-				Rigidbody TurretBodyRBody = ((Component)blowoutHatch2).gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
-				((Component)blowoutHatch2).gameObject.AddComponent(typeof(BoxCollider)) ;
-				((Component)blowoutHatch2).renderer.enabled = true;
+				Rigidbody TurretBodyRBody = blowoutHatch2.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
+				blowoutHatch2.gameObject.AddComponent(typeof(BoxCollider)) ;
+				blowoutHatch2.renderer.enabled = true;
 				blowoutHatch2.parent=null;
 				blowoutHatch2.position += myTransform.up*0.5f;
 				TurretBodyRBody.mass = 0.1f ;
@@ -930,7 +930,7 @@ public class TankController : VehicleController
 				
 				cannotMove=true;
 				
-				UnityEngine.Transform terminus1 = Instantiate(EngineDestroyedEffect,myTransform.position-myTransform.forward*3.5f,myTransform.rotation) as Transform; 
+				Transform terminus1 = Instantiate(EngineDestroyedEffect,myTransform.position-myTransform.forward*3.5f,myTransform.rotation) as Transform; 
 				terminus1.parent = myTransform;
 				
 			}else{//killed  
