@@ -9,7 +9,7 @@
 using System;
 using UnityEngine;
 
-public partial class CameraController : MonoBehaviour {
+public class CameraController : MonoBehaviour {
 	public Transform gunCamHelper;
 	public Transform thirdPersonHelper;
 	public Transform commanderViewHelper;

@@ -8,7 +8,7 @@
  */
 using UnityEngine;
 
-public partial class MeshCombineUtility {
+public class MeshCombineUtility {
 	/// <summary>
 	/// One input: the mesh, which of its submeshes supplies the indices, and the matrix that takes
 	/// its vertices into the combined space.

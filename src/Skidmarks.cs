@@ -4,17 +4,17 @@ public class Skidmarks : MonoBehaviour {
     private const int maxMarks = 1024*2;
     private const float markWidth = 0.4f;
     private const float groundOffset = 0.05f;
-    private Skidmarks.markSection[] skidmarks;
+    private markSection[] skidmarks;
     private int numMarks;
     private int indexShift;
     private bool updated;
 
     void Awake()
     {
-        skidmarks = new Skidmarks.markSection[Skidmarks.maxMarks];
-        for (int i = 0; i < Skidmarks.maxMarks; i++)
+        skidmarks = new markSection[maxMarks];
+        for (int i = 0; i < maxMarks; i++)
         {
-            skidmarks[i] = new Skidmarks.markSection();
+            skidmarks[i] = new markSection();
         }
         if (((MeshFilter)GetComponent(typeof(MeshFilter))).mesh == null)
         {
@@ -40,15 +40,15 @@ public class Skidmarks : MonoBehaviour {
     // of a trail takes its edges from the second.
     public int AddSkidMark(Vector3 pos, Vector3 normal, float intensity, int lastIndex, float additionalWidth)
     {
-        Skidmarks.markSection curr = skidmarks[indexShift];
-        curr.pos = pos + normal * Skidmarks.groundOffset;
+        markSection curr = skidmarks[indexShift];
+        curr.pos = pos + normal * groundOffset;
         curr.normal = normal;
         curr.intensity = Mathf.Clamp01(intensity);
         curr.lastIndex = lastIndex;
         curr.additionalWidth = additionalWidth;
         if (lastIndex != -1)
         {
-            Skidmarks.markSection last = skidmarks[lastIndex];
+            markSection last = skidmarks[lastIndex];
             curr.xDir = Vector3.Cross(curr.pos - last.pos, normal).normalized;
             curr.tangent = new Vector4(curr.xDir.x, curr.xDir.y, curr.xDir.z, 1);
             SetEdges(curr);
@@ -60,16 +60,16 @@ public class Skidmarks : MonoBehaviour {
             }
         }
         int index = indexShift;
-        indexShift = (indexShift + 1) % Skidmarks.maxMarks;
-        if (numMarks < Skidmarks.maxMarks)
+        indexShift = (indexShift + 1) % maxMarks;
+        if (numMarks < maxMarks)
             numMarks++;
         updated = true;
         return index;
     }
 
-    private void SetEdges(Skidmarks.markSection mark)
+    private void SetEdges(markSection mark)
     {
-        Vector3 half = mark.xDir * (Skidmarks.markWidth + mark.additionalWidth) * 0.5f;
+        Vector3 half = mark.xDir * (markWidth + mark.additionalWidth) * 0.5f;
         mark.posl = mark.pos + half;
         mark.posr = mark.pos - half;
     }
@@ -96,10 +96,10 @@ public class Skidmarks : MonoBehaviour {
         int v = 0, t = 0;
         for (int i = 0; i < numMarks; i++)
         {
-            Skidmarks.markSection curr = skidmarks[i];
+            markSection curr = skidmarks[i];
             if (curr.lastIndex == -1)
                 continue;
-            Skidmarks.markSection last = skidmarks[curr.lastIndex];
+            markSection last = skidmarks[curr.lastIndex];
             vertices[v] = last.posl;
             vertices[v + 1] = last.posr;
             vertices[v + 2] = curr.posl;
