@@ -177,8 +177,7 @@ public class GameController : MonoBehaviour {
 	IEnumerator PlayIngameIntro() {
 		introRunning = true;
 		
-		foreach (CutsceneElement cse in cutScene) {
-			CutsceneElement currElement = cse;
+		foreach (CutsceneElement currElement in cutScene) {
 			float waitTimer = currElement.wait;		
 			currCSE = currElement;
 
@@ -292,8 +291,8 @@ public class GameController : MonoBehaviour {
 		Color alpha = new Color(1, 1, 1, ((Time.realtimeSinceStartup - fadeOutTimer) / fadeOutLengthInSeconds));
 		
 		GUI.color = alpha;
-		Rect position2 = new Rect(0, 0, Screen.width, Screen.height);
-		GUI.DrawTexture(position2, black);
+		Rect fadeRect = new Rect(0, 0, Screen.width, Screen.height);
+		GUI.DrawTexture(fadeRect, black);
 		if (GUI.color.a > 0.9f) {
 			Time.timeScale = 0;
 			state = GameState.Menu;
@@ -311,25 +310,25 @@ public class GameController : MonoBehaviour {
 		Rect position = new Rect(0, 0, Screen.width*0.2f, Screen.height*0.05f);
 		InputController.sensitivity = GUI.HorizontalSlider(position, InputController.sensitivity, 0.2f, 2.0f);
 		
-		Rect position3 = new Rect(Screen.width*0.05f, Screen.height*0.05f, Screen.width*0.2f, Screen.height*0.075f);
-		if (GUI.Button(position3, "", mySkin.GetStyle("RestartButton"))) {
+		Rect restartButtonRect = new Rect(Screen.width*0.05f, Screen.height*0.05f, Screen.width*0.2f, Screen.height*0.075f);
+		if (GUI.Button(restartButtonRect, "", mySkin.GetStyle("RestartButton"))) {
 			Application.LoadLevel(Application.loadedLevel);
 		} else {
-			Rect position4 = new Rect(Screen.width*0.05f, Screen.height*0.125f, Screen.width*0.2f, Screen.height*0.075f);
-			if (GUI.Button(position4, "", mySkin.GetStyle("QuitButton"))) {
+			Rect quitButtonRect = new Rect(Screen.width*0.05f, Screen.height*0.125f, Screen.width*0.2f, Screen.height*0.075f);
+			if (GUI.Button(quitButtonRect, "", mySkin.GetStyle("QuitButton"))) {
 				Application.Quit();
 			} else {
 				if (!playerTC.destroyed) {
-					Rect position5 = new Rect(Screen.width*0.05f, Screen.height*0.2f, Screen.width*0.2f, Screen.height*0.075f);
-					if (GUI.Button(position5, "", mySkin.GetStyle("ResumeButton"))) {
+					Rect resumeButtonRect = new Rect(Screen.width*0.05f, Screen.height*0.2f, Screen.width*0.2f, Screen.height*0.075f);
+					if (GUI.Button(resumeButtonRect, "", mySkin.GetStyle("ResumeButton"))) {
 						ChangeToFadeIntoGame();
 					}
 				}
 			}
 		}
 
-		Rect position6 = new Rect(Input.mousePosition.x, Screen.height - Input.mousePosition.y, Screen.width*0.04f, Screen.width*0.04f);
-		GUI.DrawTexture(position6, mouseCursor);
+		Rect cursorRect = new Rect(Input.mousePosition.x, Screen.height - Input.mousePosition.y, Screen.width*0.04f, Screen.width*0.04f);
+		GUI.DrawTexture(cursorRect, mouseCursor);
 	}
 	
 	void OnGUI () {

@@ -23,19 +23,18 @@ public class MainMenu : MonoBehaviour {
 	public GameObject playerTank;
 	
 	private void Start(){
-		float v = 0;
-		float necessaryHP = 3400;
+		float ballisticLimitVelocity = 3400;
 		
-		float ammoVelocity = 92.4f;
-		float ammoWeight = 10000;
+		float length = 92.4f;
+		float mass = 10000;
 		
-		float range = 2;
+		float diameter = 2;
 		
-		float mainGunX = 1555;
+		float muzzleVelocity = 1555;
 		
-		v = ammoWeight / Mathf.Pow(range, 3) * Mathf.Pow(range/ammoVelocity, .3f) * (Mathf.Pow(mainGunX, 2) / Mathf.Pow(necessaryHP, 2));
+		float penetrationDepth = mass / Mathf.Pow(diameter, 3) * Mathf.Pow(diameter/length, .3f) * (Mathf.Pow(muzzleVelocity, 2) / Mathf.Pow(ballisticLimitVelocity, 2));
 		
-		Debug.Log(v);
+		Debug.Log(penetrationDepth);
 	}
 	
 	private void OnGUI(){
@@ -43,25 +42,25 @@ public class MainMenu : MonoBehaviour {
 		if(menuState == MenuState.Menu){
 			Rect backgroundRect = new Rect(0, 0, Screen.width, Screen.height);
 			GUI.DrawTexture(backgroundRect, mainMenuBackground);
-			Rect btnRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 30, Screen.width * buttonWidth, 20);
-			if(GUI.Button(btnRect, "" + MenuState.Campaign)){
+			Rect campaignButtonRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 30, Screen.width * buttonWidth, 20);
+			if(GUI.Button(campaignButtonRect, "" + MenuState.Campaign)){
 				menuState = MenuState.Campaign;
 			} else {
-				Rect btnRect1 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 50, Screen.width * buttonWidth, 20);
-				if(GUI.Button(btnRect1, "" + MenuState.SingleMissions)){
+				Rect singleMissionsButtonRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 50, Screen.width * buttonWidth, 20);
+				if(GUI.Button(singleMissionsButtonRect, "" + MenuState.SingleMissions)){
 					menuState = MenuState.SingleMissions;
 				} else {
-					Rect btnRect2 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 70, Screen.width * buttonWidth, 20);
-					if(GUI.Button(btnRect2, "" + MenuState.BattleGenerator)){
+					Rect battleGeneratorButtonRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 70, Screen.width * buttonWidth, 20);
+					if(GUI.Button(battleGeneratorButtonRect, "" + MenuState.BattleGenerator)){
 						IncreaseEncounterCount();
 						menuState = MenuState.BattleGenerator;
 					} else {
-						Rect btnRect3 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 90, Screen.width * buttonWidth, 20);
-						if(GUI.Button(btnRect3, "" + MenuState.Options)){
+						Rect optionsButtonRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 90, Screen.width * buttonWidth, 20);
+						if(GUI.Button(optionsButtonRect, "" + MenuState.Options)){
 							menuState = MenuState.Options;
 						} else {
-							Rect btnRect4 = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 110, Screen.width * buttonWidth, 20);
-							if(GUI.Button(btnRect4, "" + MenuState.Quit)){
+							Rect quitButtonRect = new Rect(Screen.width * .5f - Screen.width * buttonWidth * 0.5f, 110, Screen.width * buttonWidth, 20);
+							if(GUI.Button(quitButtonRect, "" + MenuState.Quit)){
 								menuState = MenuState.Quit;
 							}
 						}
@@ -164,24 +163,24 @@ public class MainMenu : MonoBehaviour {
 	private void DoEncounterLine(int i){
 		Rect countLabel = new Rect(20, 20 + i * 60, 200, 20);
 		GUI.Label(countLabel, "" + encounters[i].count);
-		Rect plusButton = new Rect(240, 20 + i * 60, 20, 20);
-		if(GUI.Button(plusButton, "+")){
+		Rect countPlusButton = new Rect(240, 20 + i * 60, 20, 20);
+		if(GUI.Button(countPlusButton, "+")){
 			encounters[i].count++;
 		}
-		Rect subButton = new Rect(260, 20 + i * 60, 20, 20);
-		if(GUI.Button(subButton, "-")){
+		Rect countSubButton = new Rect(260, 20 + i * 60, 20, 20);
+		if(GUI.Button(countSubButton, "-")){
 			encounters[i].count--;
 		}
 		
 		Rect typeLabel = new Rect(20, 40 + i * 60, 200, 20);
 		GUI.Label(typeLabel, "" + enemyVehicles[encounters[i].type].name);
-		Rect plusButton2 = new Rect(240, 40 + i * 60, 20, 20);
-		if(GUI.Button(plusButton2, "+")){
+		Rect typePlusButton = new Rect(240, 40 + i * 60, 20, 20);
+		if(GUI.Button(typePlusButton, "+")){
 			if(encounters[i].type < enemyVehicles.Length - 1)
 				encounters[i].type++;
 		}
-		Rect subButton2 = new Rect(260, 40 + i * 60, 20, 20);
-		if(GUI.Button(subButton2, "-")){
+		Rect typeSubButton = new Rect(260, 40 + i * 60, 20, 20);
+		if(GUI.Button(typeSubButton, "-")){
 			if(encounters[i].type > 0)
 				encounters[i].type--;
 		}
