@@ -190,10 +190,10 @@ public class CameraController : MonoBehaviour {
 		// Vector3.Angle gives 0 to 180, and the sign comes from which side of the hull the turret
 		// faces. A turret 90° right gives +90; one 90° left gives -90, which becomes 270 below, so
 		// the result covers 0 to 360.
-		float tAngleTest = Vector3.Angle(tc.myTransform.forward, tc.turret.forward) * -Mathf.Sign(Vector3.Dot(tc.turret.forward, -tc.myTransform.right));
-		if (tAngleTest < 0f) tAngleTest += 360;
+		float turretAngle = Vector3.Angle(tc.myTransform.forward, tc.turret.forward) * -Mathf.Sign(Vector3.Dot(tc.turret.forward, -tc.myTransform.right));
+		if (turretAngle < 0f) turretAngle += 360;
 		// Scrolls the angle strip: 90 degrees gives an offset of 0.25 + 0.61 = 0.86.
-		turretAnglesMaterial.mainTextureOffset = new Vector2(tAngleTest/360 + 0.61f, turretAnglesMaterial.mainTextureOffset.y);
+		turretAnglesMaterial.mainTextureOffset = new Vector2(turretAngle/360 + 0.61f, turretAnglesMaterial.mainTextureOffset.y);
 		Rect tBoundRect = new Rect(Screen.width * 0.15f, Screen.height * 0.85f, Screen.width * 0.7f, Screen.height * 0.1f);
 		Rect tCen = new Rect(tBoundRect.x + tBoundRect.width * 0.475f, tBoundRect.y + tBoundRect.height * 0.45f, tBoundRect.width * 0.05f, tBoundRect.height * 0.25f);
 		GUI.DrawTexture(tCen, arrowDown);

@@ -89,10 +89,10 @@ public class ProjectileKinetic : Projectile
 
     protected override void HitDestructableBuilding(RaycastHit hit)
     {
-        var conditionCtrl = hit.transform.GetComponent(typeof(WallController)) as WallController;
-        if (conditionCtrl)
+        var wallController = hit.transform.GetComponent(typeof(WallController)) as WallController;
+        if (wallController)
         {
-            if (!conditionCtrl.HitKinetic(hit.point,myTransform, this))
+            if (!wallController.HitKinetic(hit.point,myTransform, this))
             {
                 projectileState = ProjectileState.Stopped;
                 HandleHitTerminate();

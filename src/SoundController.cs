@@ -260,11 +260,11 @@ public class SoundController : MonoBehaviour {
         var go = new GameObject(name);
         go.transform.position = parentTransform.position;
         go.transform.parent = parentTransform;
-        AudioSource var = (AudioSource)go.AddComponent(typeof (AudioSource));
-        var.clip = c;
-        var.volume = vol;
-        var.rolloffFactor = rolloff;
-        var.Play();
-        return var;
+        AudioSource source = (AudioSource)go.AddComponent(typeof (AudioSource));
+        source.clip = c;
+        source.volume = vol;
+        source.rolloffFactor = rolloff;
+        source.Play();
+        return source;
     }
 }

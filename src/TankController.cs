@@ -354,13 +354,13 @@ public class TankController : VehicleController
 					- myTransform.InverseTransformPoint (leftDriveWheel.position).z); //relative speed
 					leftLastPos = leftDriveWheel.position;
                 
-					float leftTrackSeed = leftWheelRevolutionsPrSec * Mathf.Sign (Vector3.Dot (leftLinearMovement, myTransform.forward)); //speed for rotating wheels (need correct direction)
+					float leftTrackSpeed = leftWheelRevolutionsPrSec * Mathf.Sign (Vector3.Dot (leftLinearMovement, myTransform.forward)); //speed for rotating wheels (need correct direction)
 
 
-					leftTrack.mainTextureOffset += new Vector2 (0, leftTrackSeed) * leftTrack.mainTextureScale.y; //scroll in tracks
+					leftTrack.mainTextureOffset += new Vector2 (0, leftTrackSpeed) * leftTrack.mainTextureScale.y; //scroll in tracks
 					
 
-					leftDriveWheel.RotateAround (leftDriveWheel.right, leftTrackSeed * 2.110f); //rotate drivewheel
+					leftDriveWheel.RotateAround (leftDriveWheel.right, leftTrackSpeed * 2.110f); //rotate drivewheel
 					
 
 
@@ -371,21 +371,21 @@ public class TankController : VehicleController
 					- myTransform.InverseTransformPoint (rightDriveWheel.position).z); //relative speed
 						rightLastPos = rightDriveWheel.position;
                     
-						float rightTrackSeed = rightWheelRevolutionsPrSec * Mathf.Sign (Vector3.Dot (rightLinearMovement, myTransform.forward)); //speed for rotating wheels (need correct direction
+						float rightTrackSpeed = rightWheelRevolutionsPrSec * Mathf.Sign (Vector3.Dot (rightLinearMovement, myTransform.forward)); //speed for rotating wheels (need correct direction
 
-						rightTrack.mainTextureOffset += new Vector2 (0, rightTrackSeed) * rightTrack.mainTextureScale.y; //scroll in tracks
+						rightTrack.mainTextureOffset += new Vector2 (0, rightTrackSpeed) * rightTrack.mainTextureScale.y; //scroll in tracks
 
-						rightDriveWheel.RotateAround (rightDriveWheel.right, rightTrackSeed * 2.110f); //rotate drivewheel
+						rightDriveWheel.RotateAround (rightDriveWheel.right, rightTrackSpeed * 2.110f); //rotate drivewheel
 
 
-						Quaternion rotation = Quaternion.Euler (0, 0, currentRightWheelRotation += rightTrackSeed * -70f);
+						Quaternion rotation = Quaternion.Euler (0, 0, currentRightWheelRotation += rightTrackSpeed * -70f);
 						Vector3 position = rotation * offset - offset;
 
 						Matrix4x4 m = Matrix4x4.TRS (position, rotation, new Vector3 (1.0f, 1.0f, 1.0f));
 						rightRoadWheels.SetMatrix ("_Rotation", m);
 
 
-						rotation = Quaternion.Euler (0, 0, currentLeftWheelRotation += leftTrackSeed * -70f);
+						rotation = Quaternion.Euler (0, 0, currentLeftWheelRotation += leftTrackSpeed * -70f);
 						position = rotation * offset - offset;
 
 						m = Matrix4x4.TRS (position, rotation, new Vector3 (1.0f, 1.0f, 1.0f));
@@ -810,8 +810,8 @@ public class TankController : VehicleController
 		destroyed = true;
 		enabled = false;
 
-		Transform terminus = Instantiate (DestroyedSmokeEffect, myTransform.position, myTransform.rotation) as Transform;
-		terminus.parent = myTransform;
+		Transform smoke = Instantiate (DestroyedSmokeEffect, myTransform.position, myTransform.rotation) as Transform;
+		smoke.parent = myTransform;
 
 		foreach (ZWheel wheel in gameObject.GetComponentsInChildren(typeof(ZWheel))) {
 			wheel.SetDestroyed ();
@@ -832,19 +832,19 @@ public class TankController : VehicleController
 		}
 
 		if (UnityEngine.Random.value > 0.5f) {
-			Transform terminus1 = Instantiate(TurretExplodeEffect,turret.position,turret.rotation) as Transform; 
-			terminus1.parent = myTransform;
+			Transform explosion = Instantiate(TurretExplodeEffect,turret.position,turret.rotation) as Transform; 
+			explosion.parent = myTransform;
 		}	
 		
 		if (UnityEngine.Random.value > 0.9f) {
-			Transform terminus1 = Instantiate(TurretExplodeEffect,turret.position,turret.rotation) as Transform; 
-			terminus1.parent = myTransform;
-			Rigidbody TurretBodyRBody = turret.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
+			Transform explosion = Instantiate(TurretExplodeEffect,turret.position,turret.rotation) as Transform; 
+			explosion.parent = myTransform;
+			Rigidbody turretBody = turret.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
 			turret.parent = null;
 			
-			TurretBodyRBody.mass = intendedMass*0.1f;
-			TurretBodyRBody.AddForce ( Vector3.up * intendedMass * 50 * UnityEngine.Random.Range(-2,2));
-			TurretBodyRBody.AddTorque ( Mathf.Sign(UnityEngine.Random.Range(-1,1))*Vector3.up * 100 * intendedMass);
+			turretBody.mass = intendedMass*0.1f;
+			turretBody.AddForce ( Vector3.up * intendedMass * 50 * UnityEngine.Random.Range(-2,2));
+			turretBody.AddTorque ( Mathf.Sign(UnityEngine.Random.Range(-1,1))*Vector3.up * 100 * intendedMass);
 		}else{
 			turret.RotateAround(turret.right, UnityEngine.Random.Range(-5f,5f) * Mathf.Deg2Rad);
 			turret.RotateAround(turret.forward, UnityEngine.Random.Range(-5f,5f) * Mathf.Deg2Rad);
@@ -853,29 +853,29 @@ public class TankController : VehicleController
 			WarpGunBarrel();
 			
 			if(UnityEngine.Random.value>0.5f){
-				Transform terminus1 = Instantiate(BlowoutHatchEffect,blowoutHatch1.position,turret.rotation) as Transform; 
-				terminus1.parent = turret;
-				Rigidbody TurretBodyRBody = blowoutHatch1.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
+				Transform hatchEffect = Instantiate(BlowoutHatchEffect,blowoutHatch1.position,turret.rotation) as Transform; 
+				hatchEffect.parent = turret;
+				Rigidbody hatchBody = blowoutHatch1.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
 				blowoutHatch1.gameObject.AddComponent(typeof(BoxCollider)) ;
 				blowoutHatch1.renderer.enabled = true;
 				blowoutHatch1.parent=null;
 				blowoutHatch1.position += myTransform.up*0.5f;
-				TurretBodyRBody.mass = 0.1f ;
-				TurretBodyRBody.AddForce ( Vector3.up * 100 * UnityEngine.Random.Range(0.5f, 1.0f));
-				TurretBodyRBody.AddTorque(UnityEngine.Random.onUnitSphere*200);
+				hatchBody.mass = 0.1f ;
+				hatchBody.AddForce ( Vector3.up * 100 * UnityEngine.Random.Range(0.5f, 1.0f));
+				hatchBody.AddTorque(UnityEngine.Random.onUnitSphere*200);
 			}
 			
 			if(UnityEngine.Random.value>0.5f){
-				Transform terminus1 = Instantiate(BlowoutHatchEffect,blowoutHatch2.position,turret.rotation) as Transform; 
-				terminus1.parent = turret;
-				Rigidbody TurretBodyRBody = blowoutHatch2.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
+				Transform hatchEffect = Instantiate(BlowoutHatchEffect,blowoutHatch2.position,turret.rotation) as Transform; 
+				hatchEffect.parent = turret;
+				Rigidbody hatchBody = blowoutHatch2.gameObject.AddComponent(typeof(Rigidbody)) as Rigidbody ;
 				blowoutHatch2.gameObject.AddComponent(typeof(BoxCollider)) ;
 				blowoutHatch2.renderer.enabled = true;
 				blowoutHatch2.parent=null;
 				blowoutHatch2.position += myTransform.up*0.5f;
-				TurretBodyRBody.mass = 0.1f ;
-				TurretBodyRBody.AddForce ( Vector3.up * 100 * UnityEngine.Random.Range(0.5f, 1.0f));
-				TurretBodyRBody.AddTorque(UnityEngine.Random.onUnitSphere*200);
+				hatchBody.mass = 0.1f ;
+				hatchBody.AddForce ( Vector3.up * 100 * UnityEngine.Random.Range(0.5f, 1.0f));
+				hatchBody.AddTorque(UnityEngine.Random.onUnitSphere*200);
 			}
 		}
 
@@ -930,8 +930,8 @@ public class TankController : VehicleController
 				
 				cannotMove=true;
 				
-				Transform terminus1 = Instantiate(EngineDestroyedEffect,myTransform.position-myTransform.forward*3.5f,myTransform.rotation) as Transform; 
-				terminus1.parent = myTransform;
+				Transform engineEffect = Instantiate(EngineDestroyedEffect,myTransform.position-myTransform.forward*3.5f,myTransform.rotation) as Transform; 
+				engineEffect.parent = myTransform;
 				
 			}else{//killed  
 				if(!destroyed){

@@ -98,15 +98,15 @@ public class WallController : MonoBehaviour
 	public void HitExplosion(Vector3 point, Transform by, ProjectileExplosive p)
 	{
 		bc.OnHit();
-		System.Collections.ArrayList tmpArray = new System.Collections.ArrayList();
+		ArrayList inRange = new ArrayList();
 		foreach(Transform t in transform)
 		{
 			if(Vector3.Distance(t.position, point) < p.explosiveRadius * bc.explosionResistance)
 			{
-				tmpArray.Add(t);
+				inRange.Add(t);
 			}
 		}
-		foreach(Transform t in tmpArray)
+		foreach(Transform t in inRange)
 		{
 			WallFragmentController wfc = t.GetComponent(typeof(WallFragmentController)) as WallFragmentController;
 			if(wfc)
