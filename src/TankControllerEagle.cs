@@ -52,8 +52,7 @@ public class EagleControllerBase : VehicleController {
 
 		aic = transform.GetComponent(typeof(AIControllerBase)) as AIControllerBase;
 
-		Component[] wheelColliders;
-		wheelColliders = GetComponentsInChildren(typeof(WheelCollider));
+		Component[] wheelColliders = GetComponentsInChildren(typeof(WheelCollider));
 		
 		wheels 			= new WheelCollider[wheelColliders.Length];
 		wheelGfx 		= new Transform[wheelColliders.Length];
@@ -183,8 +182,7 @@ public class EagleControllerBase : VehicleController {
 		if( destroyed )
 			return;
 		
-		Component[] wheelColliders;
-		wheelColliders = GetComponentsInChildren(typeof(WheelCollider));
+		Component[] wheelColliders = GetComponentsInChildren(typeof(WheelCollider));
 		
 		foreach( WheelCollider wc in wheelColliders ) {
 			wc.brakeTorque = 20000;
