@@ -54,11 +54,11 @@ public class AIEagleSAMController : AIControllerBase
 				lastDistance = Mathf.Infinity;
 			}
 		} else {
-			SteerTOW();
+			SteerMissile();
 		}
 	}
 	
-	void SteerTOW (){
+	void SteerMissile (){
 		float distance = Vector3.Distance(ec.currentMissile.position, currentTarget.position);
 		// Once the distance grows, the missile has passed the target: it gets drag and gravity and
 		// is let go, which frees the launcher to fire again.

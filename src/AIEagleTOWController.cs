@@ -50,11 +50,11 @@ public class AIEagleTOWController : AIControllerBase
 				lastDistance = Mathf.Infinity;
 			}
 		} else {
-			SteerTOW();
+			SteerMissile();
 		}
 	}
 	
-	void SteerTOW (){
+	void SteerMissile (){
 		float distance = Vector3.Distance(ec.currentMissile.position, currentTarget.position);
 		if (lastDistance < distance){
 			ec.currentMissile.rigidbody.drag = 1;

@@ -57,11 +57,11 @@ public class AIEagleTruckController : AIControllerBase
 			aimOffset.y = Mathf.Abs(aimOffset.y);
 			lastDistance = Mathf.Infinity;
 		} else {
-			SteerTOW();
+			SteerMissile();
 		}
 	}
 	
-	void SteerTOW (){
+	void SteerMissile (){
 		float distance = Vector3.Distance(ec.currentMissile.position, currentTarget.position);
 		if (lastDistance < distance){
 			ec.currentMissile.rigidbody.drag = 1;
