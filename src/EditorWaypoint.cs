@@ -18,7 +18,7 @@ public class EditorWaypoint : MonoBehaviour {
 
 	public int number;
 	public GameObject owner;
-	public EditorWaypoint.WaypointType wpt;
+	public WaypointType wpt;
 	public GameObject prev;
 	public GameObject next;
 	

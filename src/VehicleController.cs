@@ -67,7 +67,7 @@ public abstract class VehicleController : MonoBehaviour
 		return Faction.Allied == faction;
 	}
 	
-	public bool IsEnemy(VehicleController.Faction f)
+	public bool IsEnemy(Faction f)
 	{
 		return (f != faction);
 	}
